@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace WPF.Common
+{
+	/// <summary>
+	/// Interaction logic for UpArrow.xaml
+	/// </summary>
+	public partial class UpArrow : UserControl
+	{
+		public UpArrow()
+		{
+			InitializeComponent();
+		}
+	}
+}
