@@ -29,7 +29,7 @@ namespace ZalteRen
         public void Init(ComponentMetaData metaData
                         ,PopulateErrorComponentDelegate populateErrorComponentDelegate
                         ,GetDateTimeFormatDelegate getDateTimeFormatDelegate
-                        ,ComponentVerify verification)
+                        ,ComponentVerify verification = null)
         {
             this.m_metaData = metaData;
             this.m_populateErrorComponentDelegate = populateErrorComponentDelegate;

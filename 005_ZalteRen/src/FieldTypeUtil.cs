@@ -5,7 +5,7 @@ namespace ZalteRen
     /// <summary>
     /// Contains utilities for the FieldType enumeration.
     /// </summary>
-    internal class FieldTypeUtil
+    internal static class FieldTypeUtil
     {
         #region Static methods
 
@@ -23,7 +23,7 @@ namespace ZalteRen
         /// <summary>
         /// Returns true if the specified type is some sort of date or time.
         /// </summary>
-        public static bool IsDateOrTimeType(FieldType fieldType)
+        public static bool IsDateOrTimeType(this FieldType fieldType)
         {
             // Builds on IsDateType, so any type added there is counted here as well.
             return IsDateType(fieldType) || fieldType == FieldType.Time ||

@@ -25,6 +25,19 @@ namespace ZalteRen
         FieldID = 4173,
         FieldName = 788,
         MaximumElements = 1064,
-        PrimaryKeyIndex = 3155
+        PrimaryKeyIndex = 3155,
+        IsNullable = Nullable,
+        IsOptional = HasDefault,
+        DefaultValue = Default,
+        MaxLength = Size,
+        SessionKey = HeaderParameter.SessionKey,
+        Identity = HeaderParameter.Identity,
+        RequestID = HeaderParameter.RequestID,
+        PageSizeMaximum = HeaderParameter.PageSizeMaximum,
+        Watch = HeaderParameter.Watch,
+        TimeOut = HeaderParameter.TimeOut,
+        WaitForResponse = HeaderParameter.WaitForResponse,
+        Bookmark = HeaderParameter.Bookmark,
+        UpdateRowsMaximum = HeaderParameter.UpdateRowsMaximum
     }
 }

@@ -30,5 +30,14 @@ namespace ZalteRen
         FieldName = 788,
         Formula = 4581,
         BookmarkIndex = 5281,
+        IsNullable = Nullable,
+        IsBookmarkColumn = BookmarkIndex,
+        IsHeaderColumn = Header,
+        ErrorMessage = MetaDataErrorColumn.Message,
+        ErrorNumber = MetaDataErrorColumn.Number,
+        Context = MetaDataErrorColumn.Context,
+        Service = MetaDataErrorColumn.Service,
+        Server = MetaDataErrorColumn.Server,
+        Method = MetaDataErrorColumn.Method,
     }
 }

@@ -153,7 +153,7 @@ namespace ZalteRen
     /// <param name="bFullRestart"></param>
     public void InsertRestartRequestIntoDispatcher(bool bFullRestart)
     {
-      m_executeThreadDispatcher.BeginInvoke(m_restartRequestDelegate, bFullRestart);
+      m_executeThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, m_restartRequestDelegate, bFullRestart);
     }
 
     /// <summary>
@@ -570,7 +570,7 @@ namespace ZalteRen
                   // The next server page has to be requested from the main dispatcher thread, so a
                   // call from another thread is posted there.
                   if(Util.MainThreadDispatcher != Dispatcher.CurrentDispatcher)
-                    Util.MainThreadDispatcher.BeginInvoke(m_buildAndSendRequestDelegate, new object[]{});
+                    Util.MainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, m_buildAndSendRequestDelegate);
                   else
                     BuildAndSendRequest();
                 }
@@ -617,7 +617,7 @@ namespace ZalteRen
                 else if (m_bServerSidePaging)
                 {
                   if(Util.MainThreadDispatcher != Dispatcher.CurrentDispatcher)
-                    Util.MainThreadDispatcher.BeginInvoke(m_buildAndSendRequestDelegate, new object[]{});
+                    Util.MainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, m_buildAndSendRequestDelegate);
                   else
                     BuildAndSendRequest();
                 }
@@ -738,7 +738,7 @@ namespace ZalteRen
       catch (InternalException) // thrown if bad variant data is returned..
       {
         // Bad update data stops the watch on the main dispatcher, then reports UpdateError.
-        Util.MainThreadDispatcher.BeginInvoke(m_stopWatchingForUpdatesDelegate, new object[]{});
+        Util.MainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, m_stopWatchingForUpdatesDelegate);
         SetUpdateState(UpdateState.UpdateError);
         UpdateErrorEvent();
       }
@@ -784,7 +784,7 @@ namespace ZalteRen
       // the caller already took the single slot.
       Util.Verify(((m_eventSemaphore.WaitOne(0) == false) &&
                   (m_eventSemaphoreThreadID == Thread.CurrentThread.ManagedThreadId)), "");
-      Util.MainThreadDispatcher.BeginInvoke(eventData.RaiserDelegate, new object[] { eventData.EventDelegate });
+      Util.MainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, eventData.RaiserDelegate, eventData.EventDelegate);
       // While one event is on the dispatcher, any further events are queued, so the dispatcher
       // holds at most one pending event at a time.
       m_bPushEventOntoDispatcher = false;

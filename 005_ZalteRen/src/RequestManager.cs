@@ -336,7 +336,7 @@ namespace ZalteRen
                 data.ErrorID = num2;
                 // The state recorded in the message is the step that failed, because MgrState is
                 // only set to Error after this line.
-                data.ErrorMessage = Error.Instance.GetMessage(ErrorId.EncounteredZalnoroError, new string[] { data.MgrState.ToString(), str, num2.ToString(), str2, str3, str5, str4 });
+                data.ErrorMessage = Error.Instance.GetMessage(ErrorId.RequestManagerServerResponse, new string[] { data.MgrState.ToString(), str, num2.ToString(), str2, str3, str5, str4 });
                 data.MgrState = ManagerState.Error;
                 data.WaitForResponseEvent.Set();
             }
@@ -536,7 +536,7 @@ namespace ZalteRen
         /// </summary>
         private void Initialize()
         {
-            this.m_zalnoroApp = (DfsZalnoro.Application)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("9497FA9A-0A4F-11D2-A84C-0000F81A19E9")));
+            this.m_zalnoroApp = new DfsZalnoro.Application();
             this.m_serverToMetaDataAndSessionKey = new Dictionary<string, ServerMetaDataAndKey>();
             this.m_serverAndMethodToMetaData = new Dictionary<string, MethodMetaData>();
             this.m_requestIdToCreateMethodData = new Dictionary<string, CreateMethodData>();

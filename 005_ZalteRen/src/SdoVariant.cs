@@ -915,6 +915,11 @@ namespace ZalteRen
 
         // Get the value for a particular row, field name.
         // return a NULL object if the field (or row) are missing, unless bThrowExceptionIfMissingField is set to true
+        public Object Get(string strFieldName, int nIndex = 0)
+        {
+            return Get(strFieldName, nIndex, false);
+        }
+
         public Object Get(string strFieldName, int nIndex, bool bThrowExceptionIfMissingField)
         {
             FieldDataCategory fdc;

@@ -38,7 +38,7 @@ namespace ZalteRen
       MetaDataSoapRequest metaDataSoapReq = dfsDataManager.CreateOb("MetaDataSoapRequest") as MetaDataSoapRequest;
       // The manager is only needed to build the request. Releasing it here keeps its COM reference
       // count from being held until finalization.
-      System.Runtime.InteropServices.Marshal.ReleaseComObject(dfsDataManager);
+      if (System.Runtime.InteropServices.Marshal.IsComObject(dfsDataManager)) System.Runtime.InteropServices.Marshal.ReleaseComObject(dfsDataManager);
 
       return metaDataSoapReq;
     }

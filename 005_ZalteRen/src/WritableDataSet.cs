@@ -20,7 +20,7 @@ namespace ZalteRen
         public void Init(ComponentMetaData metaData
                     ,PopulateErrorComponentDelegate populateErrorComponentDelegate
                     ,GetDateTimeFormatDelegate getDateTimeFormatDelegate
-                    ,ComponentVerify verificationComponent)
+                    ,ComponentVerify verificationComponent = null)
         {
             m_component.Init(metaData, populateErrorComponentDelegate, getDateTimeFormatDelegate, verificationComponent);
         }

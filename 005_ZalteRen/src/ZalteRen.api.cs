@@ -19,6 +19,7 @@ namespace ZalteRen
   public enum ErrorId
   {
     ERROR_IDS_DESKTOP_WEB_SERVICES_SESSION_KEY_INVALID      = 25033,
+    TimestampOutOfIntegrityWindow                           = 25034,
     Timeout                                                 = 40000,
     RequestManagerServerResponse                            = 40001,
     CannotCallExecute                                       = 40002,
@@ -152,6 +153,27 @@ namespace ZalteRen
     IDSRequestStatusExpired                 = 4,
     IDSRequestStatusTerminated              = 5,
     IDSRequestStatusRetryForServiceSessionKey   = 6
+  }
+
+  /// <summary>
+  /// The RequestStatus integer of a response, as IDSRequestStatus numbers it.
+  /// </summary>
+  internal enum CommunicationStatus
+  {
+    CS_Part                     = 1,
+    CS_Success                  = 2,
+    CS_Abort                    = 5
+  }
+
+  /// <summary>
+  /// The status code at the head of a response's status data.
+  /// </summary>
+  internal enum StatusCode
+  {
+    DataReady                   = 0,
+    DataMorePagesFollow         = 1,
+    DataReadyGoingToWatch       = 2,
+    DataReadyWatching           = 3
   }
 
   public delegate void DataErrorDelegate();

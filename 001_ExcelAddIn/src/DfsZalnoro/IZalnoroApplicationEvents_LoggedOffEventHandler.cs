@@ -4,8 +4,7 @@ namespace DfsZalnoro {
     
     
     /// <summary>
-    /// Handler for the terminal's logoff event; keep the GUID and name as they are.
+    /// Handler for the terminal's logoff event.
     /// </summary>
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute("304E17B0-0C86-11D2-A84C-0000F81A19E9", "DfsZalnoro.IZalnoroApplicationEvents_LoggedOffEventHandler")]
     public delegate void IZalnoroApplicationEvents_LoggedOffEventHandler();
 }

@@ -1,0 +1,394 @@
+// Stand-in for the terminal's data server: a small working replacement that answers from the method
+// table in Methods.xml (beside this assembly). Session starts issue keys that later requests are
+// checked against (an unknown key or desktop token gets error 25033); metadata comes from the table;
+// a data request returns the rows that match its parameters, paged by the header's page size; a
+// watched request gets an update whenever Publish changes one of its rows. Answers are delivered
+// in order on the server's own thread, as the terminal's client raises them.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+
+namespace DfsCmd
+{
+    public static class DataServer
+    {
+        public const string DefaultServer = "local";
+        public const int ErrorSessionKeyInvalid = 25033;
+        public const int ErrorInvalidMethod = 25001;
+        public const int ErrorInvalidParameterValue = 25002;
+
+        // Request status passed with each event.
+        const int StatusPart = 1, StatusFinished = 2, StatusWatching = 3, StatusTerminated = 5;
+        // Status code carried in the answer's status data.
+        const int CodeDataReady = 0, CodeMorePagesFollow = 1, CodeGoingToWatch = 2, CodeWatching = 3;
+        // Header field ids.
+        const ushort HdrSessionKey = 2755, HdrIdentity = 893, HdrPageSize = 1316, HdrWatch = 2020;
+        const ushort F_FIELDNAME = 789, F_VALUE = 16;
+
+        public enum MetaDataKind { Methods, Columns, Parameters }
+
+        public class Column
+        {
+            public string Name, Type;
+            public ushort FieldId;
+            public int Key, Bookmark;
+        }
+
+        public class Parameter
+        {
+            public string Name, Type, Match;
+            public ushort FieldId;
+        }
+
+        public class Method
+        {
+            public string Name, Description;
+            public bool Updates, Hidden, Search;
+            public List<Parameter> Parameters = new List<Parameter>();
+            public List<Column> Columns = new List<Column>();
+            public List<Dictionary<string, string>> Rows = new List<Dictionary<string, string>>();
+        }
+
+        class Watch
+        {
+            public MetaDataSoapRequest Requester;
+            public Method Method;
+            public List<int> Rows;
+        }
+
+        static readonly object s_lock = new object();
+        static readonly BlockingCollection<Action> s_queue = new BlockingCollection<Action>();
+        static readonly Dictionary<string, string> s_sessionKeyToToken = new Dictionary<string, string>();
+        static readonly Dictionary<string, int> s_cursors = new Dictionary<string, int>();
+        static readonly Dictionary<string, Watch> s_watches = new Dictionary<string, Watch>();
+        public static readonly Dictionary<string, Method> Methods = Load(Path.Combine(Path.GetDirectoryName(typeof(DataServer).Assembly.Location), "Methods.xml"));
+
+        static DataServer()
+        {
+            Thread thread = new Thread(() => { foreach (Action action in s_queue.GetConsumingEnumerable()) action(); });
+            thread.IsBackground = true;
+            thread.Name = "DataServer";
+            thread.Start();
+        }
+
+        static Dictionary<string, Method> Load(string path)
+        {
+            Dictionary<string, Method> methods = new Dictionary<string, Method>(StringComparer.OrdinalIgnoreCase);
+            foreach (XElement m in XDocument.Load(path).Root.Elements("Method"))
+            {
+                Method method = new Method
+                {
+                    Name = (string)m.Attribute("Name"),
+                    Description = (string)m.Attribute("Description") ?? "",
+                    Updates = (bool?)m.Attribute("Updates") ?? false,
+                    Hidden = (bool?)m.Attribute("Hidden") ?? false,
+                    Search = (bool?)m.Attribute("Search") ?? false
+                };
+                foreach (XElement p in m.Elements("Parameter"))
+                    method.Parameters.Add(new Parameter { Name = (string)p.Attribute("Name"), Type = (string)p.Attribute("Type") ?? "String", FieldId = (ushort)(int)p.Attribute("FieldId"), Match = (string)p.Attribute("Match") });
+                foreach (XElement c in m.Elements("Column"))
+                    method.Columns.Add(new Column { Name = (string)c.Attribute("Name"), Type = (string)c.Attribute("Type") ?? "String", FieldId = (ushort)(int)c.Attribute("FieldId"), Key = (int?)c.Attribute("Key") ?? 0, Bookmark = (int?)c.Attribute("Bookmark") ?? 0 });
+                foreach (XElement r in m.Elements("Row"))
+                    method.Rows.Add(r.Attributes().ToDictionary(a => a.Name.LocalName, a => a.Value));
+                methods[method.Name] = method;
+            }
+            return methods;
+        }
+
+        internal static void Post(Action action)
+        {
+            s_queue.Add(action);
+        }
+
+        /// <summary>
+        /// Changes one cell of a row (found by the method's key column) and sends the changed row to
+        /// every request watching it.
+        /// </summary>
+        public static void Publish(string method, string key, string column, string value)
+        {
+            Post(() =>
+            {
+                Method m = Methods[method];
+                Column keyColumn = m.Columns.First(c => c.Key > 0);
+                int row = m.Rows.FindIndex(r => string.Equals(Cell(r, keyColumn.Name), key, StringComparison.OrdinalIgnoreCase));
+                if (row < 0) return;
+                List<KeyValuePair<string, Watch>> watches;
+                lock (s_lock)
+                {
+                    m.Rows[row][column] = value;
+                    watches = s_watches.Where(w => w.Value.Method == m && w.Value.Rows.Contains(row)).ToList();
+                }
+                foreach (KeyValuePair<string, Watch> w in watches)
+                    w.Value.Requester.OnUpdate(w.Key, StatusWatching, new object[] { new object[] { CodeWatching, null, null }, RowsSdo(m, new List<int> { row }) }, row);
+            });
+        }
+
+        internal static void MetaData(MetaDataSoapRequest requester, string requestId, string token, string methodName, MetaDataKind kind)
+        {
+            if (token == null || token != DfsZalnoro.Application.Token)
+            {
+                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", methodName), true);
+                return;
+            }
+            if (kind == MetaDataKind.Methods)
+            {
+                List<object[]> rows = new List<object[]>();
+                foreach (Method m in Methods.Values)
+                {
+                    rows.Add(new object[] { "zalnoro", m.Name, m.Description, m.Hidden, m.Updates, false, true });
+                    if (m.Updates)
+                        rows.Add(new object[] { "zalnoro", m.Name + "Updates", m.Description, m.Hidden, false, true, true });
+                }
+                requester.OnResponse(requestId, StatusFinished, Answer(Sdo(new ushort[] { 4980, 4969, 4978, 5861, 3678, 6699, 60 }, new[] { "String", "String", "String", "Boolean", "Boolean", "Boolean", "Boolean" }, rows)), false);
+                return;
+            }
+            Method method = Find(methodName);
+            if (method == null)
+            {
+                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidMethod, "Invalid method [" + methodName + "]", methodName), true);
+                return;
+            }
+            object sdo;
+            if (kind == MetaDataKind.Columns)
+                sdo = Sdo(new ushort[] { 789, 4129, 4972, 3155, 4173, 5281, 2875 }, new[] { "String", "String", "Boolean", "Int32", "Int32", "Int32", "Boolean" },
+                    method.Columns.Select(c => new object[] { c.Name, c.Type, true, c.Key, (int)c.FieldId, c.Bookmark, false }).ToList());
+            else
+                sdo = Sdo(new ushort[] { 4973, 4129, 4972, 4971, 4970, 4173 }, new[] { "String", "String", "Boolean", "Boolean", "Int32", "Int32" },
+                    method.Parameters.Select(p => new object[] { p.Name, p.Type, false, true, -1, (int)p.FieldId }).ToList());
+            requester.OnResponse(requestId, StatusFinished, Answer(sdo), false);
+        }
+
+        /// <summary>A method of the table, or its updates ("...Updates") form, which has the same columns.</summary>
+        static Method Find(string name)
+        {
+            Method method;
+            if (name != null && !Methods.TryGetValue(name, out method) && name.EndsWith("Updates") && Methods.TryGetValue(name.Substring(0, name.Length - 7), out method))
+                return method;
+            return name != null && Methods.TryGetValue(name, out method) ? method : null;
+        }
+
+        internal static void Execute(MetaDataSoapRequest requester, string requestId, object[] request)
+        {
+            string name = (string)request[0];
+            Dictionary<ushort, object> header = ReadHeader(request[1]);
+            Dictionary<string, List<string>> parameters = ReadParameters(request[2]);
+            switch (name)
+            {
+                case "ZalnoroSessionStart":
+                    if (!parameters.ContainsKey("Password") || parameters["Password"][0] != DfsZalnoro.Application.Token)
+                        requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", name), true);
+                    else
+                        requester.OnResponse(requestId, StatusFinished, Answer(NewKey(HdrIdentity)), false);
+                    return;
+                case "ServiceSessionStart":
+                    if (!parameters.ContainsKey("ZALNOROSessionKey") || !IsValidKey(parameters["ZALNOROSessionKey"][0]))
+                        requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The session key is invalid", name), true);
+                    else
+                        requester.OnResponse(requestId, StatusFinished, Answer(NewKey(HdrSessionKey)), false);
+                    return;
+                case "RequestTerminate":
+                    lock (s_lock) s_watches.Remove(requestId);
+                    requester.OnResponse(requestId, StatusTerminated, null, false);
+                    return;
+                case "ZalnoroSessionEnd":
+                    return;
+            }
+            object key;
+            if (!(header.TryGetValue(HdrIdentity, out key) || header.TryGetValue(HdrSessionKey, out key)) || !IsValidKey(key as string))
+            {
+                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The session key is invalid", name), true);
+                return;
+            }
+            Method method = Find(name);
+            if (method == null)
+            {
+                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidMethod, "Invalid method [" + name + "]", name), true);
+                return;
+            }
+            List<int> rows;
+            string badValue;
+            lock (s_lock) rows = Match(method, parameters, out badValue);
+            if (badValue != null)
+            {
+                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidParameterValue, "No data for [" + badValue + "]", name), true);
+                return;
+            }
+            int start;
+            lock (s_lock) if (!s_cursors.TryGetValue(requestId, out start)) start = 0;
+            object pageSize;
+            int size = header.TryGetValue(HdrPageSize, out pageSize) && pageSize is int && (int)pageSize > 0 ? (int)pageSize : int.MaxValue;
+            List<int> page = rows.Skip(start).Take(size).ToList();
+            bool more = start + page.Count < rows.Count;
+            object watch;
+            bool watching = !more && method.Updates && header.TryGetValue(HdrWatch, out watch) && Convert.ToInt32(watch) != 0;
+            lock (s_lock)
+            {
+                if (more) s_cursors[requestId] = start + page.Count;
+                else s_cursors.Remove(requestId);
+                if (watching) s_watches[requestId] = new Watch { Requester = requester, Method = method, Rows = rows };
+            }
+            object nextBookmark = more && method.Columns.Any(c => c.Bookmark > 0) ? RowsSdo(method, new List<int> { rows[start + page.Count] }, c => c.Bookmark > 0) : null;
+            int code = more ? CodeMorePagesFollow : watching ? CodeGoingToWatch : CodeDataReady;
+            requester.OnResponse(requestId, StatusFinished, new object[] { new object[] { code, nextBookmark, null }, RowsSdo(method, page) }, false);
+        }
+
+        /// <summary>
+        /// The rows that every given parameter matches: a parameter's Match template (e.g.
+        /// "{SecurityCode}.{Exchange}") filled from the row equals one of its values, or, for a search
+        /// method, contains it. Parameters without a template do not filter. A value that matches no
+        /// row is reported through badValue.
+        /// </summary>
+        static List<int> Match(Method method, Dictionary<string, List<string>> parameters, out string badValue)
+        {
+            badValue = null;
+            IEnumerable<int> rows = Enumerable.Range(0, method.Rows.Count);
+            foreach (Parameter p in method.Parameters.Where(p => p.Match != null && parameters.ContainsKey(p.Name)))
+            {
+                Func<int, string, bool> hit = (row, value) =>
+                {
+                    string text = Fill(p.Match, method.Rows[row]);
+                    return method.Search ? text.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0 : string.Equals(text, value, StringComparison.OrdinalIgnoreCase);
+                };
+                List<string> values = parameters[p.Name];
+                badValue = values.FirstOrDefault(v => !Enumerable.Range(0, method.Rows.Count).Any(r => hit(r, v)));
+                if (badValue != null) return null;
+                rows = rows.Where(r => values.Any(v => hit(r, v))).ToList();
+            }
+            return rows.ToList();
+        }
+
+        static string Fill(string template, Dictionary<string, string> row)
+        {
+            foreach (KeyValuePair<string, string> cell in row)
+                template = template.Replace("{" + cell.Key + "}", cell.Value);
+            return template;
+        }
+
+        static string Cell(Dictionary<string, string> row, string column)
+        {
+            string value;
+            return row.TryGetValue(column, out value) ? value : null;
+        }
+
+        static object NewKey(ushort fieldId)
+        {
+            string key = Guid.NewGuid().ToString();
+            lock (s_lock) s_sessionKeyToToken[key] = DfsZalnoro.Application.Token;
+            return Sdo(new[] { fieldId }, new[] { "String" }, new List<object[]> { new object[] { key } });
+        }
+
+        /// <summary>A key is valid while the desktop token that it was issued under is current.</summary>
+        static bool IsValidKey(string key)
+        {
+            string token;
+            lock (s_lock) return key != null && s_sessionKeyToToken.TryGetValue(key, out token) && token != null && token == DfsZalnoro.Application.Token;
+        }
+
+        static object[] Answer(object sdo)
+        {
+            return new object[] { new object[] { CodeDataReady, null, null }, sdo };
+        }
+
+        static object[] ErrorResponse(int number, string message, string method)
+        {
+            object error = Sdo(new ushort[] { 720, 66, 3867, 2169, 940, 4889 }, new[] { "String", "Int32", "String", "String", "String", "String" },
+                new List<object[]> { new object[] { message, number, "DataServer", "zalnoro", DefaultServer, method } });
+            return new object[] { new object[] { CodeDataReady, null, null }, error };
+        }
+
+        static object RowsSdo(Method method, List<int> rows, Func<Column, bool> which = null)
+        {
+            List<Column> columns = method.Columns.Where(which ?? (c => true)).ToList();
+            List<object[]> data;
+            lock (s_lock) data = rows.Select(r => columns.Select(c => Typed(Cell(method.Rows[r], c.Name), c.Type)).ToArray()).ToList();
+            return Sdo(columns.Select(c => c.FieldId).ToArray(), columns.Select(c => c.Type).ToArray(), data);
+        }
+
+        /// <summary>An SDO as the terminal's client passes it: { {version, topic}, {ids; types}, rows }.</summary>
+        static object Sdo(ushort[] fieldIds, string[] types, List<object[]> rows)
+        {
+            object[,] header = new object[2, fieldIds.Length];
+            for (int c = 0; c < fieldIds.Length; c++)
+            {
+                header[0, c] = fieldIds[c];
+                header[1, c] = CpType(types[c]);
+            }
+            object[,] data = new object[rows.Count, fieldIds.Length];
+            for (int r = 0; r < rows.Count; r++)
+                for (int c = 0; c < fieldIds.Length; c++)
+                    data[r, c] = rows[r][c];
+            return new object[] { new object[] { (byte)8, (ushort)0xFFFF }, header, rows.Count == 0 ? null : data };
+        }
+
+        static ushort CpType(string type)
+        {
+            switch (type)
+            {
+                case "Int16": case "Boolean": return 2;
+                case "Float": return 3;
+                case "Double": return 4;
+                case "Int32": case "Date": case "Time": return 5;
+                case "DateTime": case "DateTimeMS": case "TimeMS": return 11;
+                case "Int64": return 12;
+                default: return 1;
+            }
+        }
+
+        static object Typed(string value, string type)
+        {
+            if (value == null) return null;
+            if (value == "") return type == "String" ? "" : (object)DBNull.Value;
+            CultureInfo ci = CultureInfo.InvariantCulture;
+            switch (type)
+            {
+                case "Int16": return short.Parse(value, ci);
+                case "Int32": return int.Parse(value, ci);
+                case "Int64": return long.Parse(value, ci);
+                case "Float": return float.Parse(value, ci);
+                case "Double": return double.Parse(value, ci);
+                case "Boolean": return bool.Parse(value);
+                case "Date": case "Time": case "DateTime": case "DateTimeMS": case "TimeMS": return DateTime.Parse(value, ci);
+                default: return value;
+            }
+        }
+
+        static Dictionary<ushort, object> ReadHeader(object sdo)
+        {
+            Dictionary<ushort, object> values = new Dictionary<ushort, object>();
+            object[] array = sdo as object[];
+            object[,] header = array?[1] as object[,], data = array?[2] as object[,];
+            if (header == null || data == null) return values;
+            for (int c = 0; c < header.GetLength(1); c++)
+                values[(ushort)header[0, c]] = data[0, c];
+            return values;
+        }
+
+        /// <summary>Parameters as name/value rows; a name given several times has several values.</summary>
+        static Dictionary<string, List<string>> ReadParameters(object sdo)
+        {
+            Dictionary<string, List<string>> values = new Dictionary<string, List<string>>(StringComparer.OrdinalIgnoreCase);
+            object[] array = sdo as object[];
+            object[,] header = array?[1] as object[,], data = array?[2] as object[,];
+            if (header == null || data == null) return values;
+            int name = 0, value = 1;
+            for (int c = 0; c < header.GetLength(1); c++)
+            {
+                if ((ushort)header[0, c] == F_FIELDNAME) name = c;
+                if ((ushort)header[0, c] == F_VALUE) value = c;
+            }
+            for (int r = 0; r < data.GetLength(0); r++)
+            {
+                string key = data[r, name] as string;
+                if (key == null) continue;
+                if (!values.ContainsKey(key)) values[key] = new List<string>();
+                values[key].Add(data[r, value] as string);
+            }
+            return values;
+        }
+    }
+}
