@@ -79,8 +79,7 @@ namespace Enterprise.Tests {
 
         [TestMethod]
         public void SecondExecuteReturnsTheNextPage() {
-            Request request = new RequestManager().CreateMethod("ZALNORO", "", "SecurityGuess", RequestDataType.HistoricalOnly);
-            request.Input.Parameters.Add("SecurityText", "ASX");
+            Request request = Quote(new RequestManager(), RequestDataType.HistoricalOnly, "BHP.ASX", "ANZ.ASX", "CBA.ASX", "NAB.ASX");
             request.Input.Header.Set("PageSizeMaximum", 3);
             request.Execute();
             Assert.AreEqual(PagingState.MoreDataAvailable, request.PagingState);

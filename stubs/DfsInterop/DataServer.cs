@@ -238,15 +238,17 @@ namespace DfsCmd
         }
 
         /// <summary>
-        /// The rows that every given parameter matches: a parameter's Match template (e.g.
-        /// "{SecurityCode}.{Exchange}") filled from the row equals one of its values, or, for a search
-        /// method, contains it. Parameters without a template do not filter. A value that matches no
-        /// row is reported through badValue.
+        /// The rows that the given parameters match: a parameter's Match template (e.g.
+        /// "{SecurityCode}.{Exchange}") filled from the row equals one of its values. Rows come in
+        /// the order of the first parameter's values; the others filter them. Parameters without a
+        /// template do not filter. A value that matches no row is reported through badValue. A
+        /// search method instead answers one row a value, the first whose template contains it, or
+        /// -1 (an error row) where none does.
         /// </summary>
         static List<int> Match(Method method, Dictionary<string, List<string>> parameters, out string badValue)
         {
             badValue = null;
-            IEnumerable<int> rows = Enumerable.Range(0, method.Rows.Count);
+            List<int> rows = null;
             foreach (Parameter p in method.Parameters.Where(p => p.Match != null && parameters.ContainsKey(p.Name)))
             {
                 Func<int, string, bool> hit = (row, value) =>
@@ -255,11 +257,14 @@ namespace DfsCmd
                     return method.Search ? text.IndexOf(value, StringComparison.OrdinalIgnoreCase) >= 0 : string.Equals(text, value, StringComparison.OrdinalIgnoreCase);
                 };
                 List<string> values = parameters[p.Name];
-                badValue = values.FirstOrDefault(v => !Enumerable.Range(0, method.Rows.Count).Any(r => hit(r, v)));
+                IEnumerable<int> all = Enumerable.Range(0, method.Rows.Count);
+                if (method.Search)
+                    return values.Select(v => all.Where(r => hit(r, v)).DefaultIfEmpty(-1).First()).ToList();
+                badValue = values.FirstOrDefault(v => !all.Any(r => hit(r, v)));
                 if (badValue != null) return null;
-                rows = rows.Where(r => values.Any(v => hit(r, v))).ToList();
+                rows = rows == null ? values.SelectMany(v => all.Where(r => hit(r, v))).Distinct().ToList() : rows.Where(r => values.Any(v => hit(r, v))).ToList();
             }
-            return rows.ToList();
+            return rows ?? Enumerable.Range(0, method.Rows.Count).ToList();
         }
 
         static string Fill(string template, Dictionary<string, string> row)
@@ -305,7 +310,8 @@ namespace DfsCmd
         {
             List<Column> columns = method.Columns.Where(which ?? (c => true)).ToList();
             List<object[]> data;
-            lock (s_lock) data = rows.Select(r => columns.Select(c => Typed(Cell(method.Rows[r], c.Name), c.Type)).ToArray()).ToList();
+            Dictionary<string, string> noMatch = new Dictionary<string, string> { { "ErrorNumber", ErrorInvalidParameterValue.ToString() } };
+            lock (s_lock) data = rows.Select(r => columns.Select(c => Typed(Cell(r < 0 ? noMatch : method.Rows[r], c.Name), c.Type)).ToArray()).ToList();
             return Sdo(columns.Select(c => c.FieldId).ToArray(), columns.Select(c => c.Type).ToArray(), data);
         }
 

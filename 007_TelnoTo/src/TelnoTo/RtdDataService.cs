@@ -180,7 +180,7 @@ namespace TelnoTo
 			}
 			else
 			{
-				return "Missing RtdServer method or property";
+				return "Invalid Request";
 			}
 		}
 
@@ -206,7 +206,7 @@ namespace TelnoTo
 				Array strs = strings;
 				// The array is copied into a local so the lambda does not capture the ref
 				// parameter. The real connect runs later on the main dispatcher.
-				mMainThreadDispatcher.BeginInvoke(new Action(() => { ConnectByDispatch(topicId, strs); }));
+				mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { ConnectByDispatch(topicId, strs); }));
 			}
 
 			// return #N/A
@@ -334,7 +334,7 @@ namespace TelnoTo
 			cols = null;
 			row = -1;
 			methodParameters = null;
-			if (strings.Length >= 3 && method != null)
+			if (strings.Length > 3 && method != null)
 			{
 				if (ParseCols(method, strings.GetValue(1).ToString(), out cols) == false)
 				{
@@ -537,7 +537,7 @@ namespace TelnoTo
 		{
 			// Reconnect is posted to the main dispatcher so it runs on the thread that owns the
 			// API instance.
-			mMainThreadDispatcher.BeginInvoke(new Action(() => { ReconnectAll(); }));
+			mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(() => { ReconnectAll(); }));
 		}
 
 		private void ReconnectAll()

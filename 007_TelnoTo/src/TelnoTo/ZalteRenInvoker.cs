@@ -89,7 +89,7 @@ namespace TelnoTo
                                               mService,
                                               mServer,
                                               strAPIMethod,
-                                              RequestDataType.RequestDataType_Data
+                                              RequestDataType.HistoricalOnly
                                              );
 
             object o = request.Output.DataRows.GetAvailableFields();
@@ -110,14 +110,14 @@ namespace TelnoTo
                                                   mService,
                                                   mServer,
                                                   "SecurityGuess",
-                                                  RequestDataType.RequestDataType_Data
+                                                  RequestDataType.HistoricalOnly
                                                  );
                 foreach (string security in securities)
                 {
                     request.Input.Parameters.Add("SecurityText", security);
                 }
                 request.Execute();
-                if (request.RequestState == RequestState.RequestState_Complete)
+                if (request.RequestState == RequestState.DataReady)
                 {
                     // The column order here fixes the indexes read below: 0 code, 1 exchange, 2
                     // data source, 3 board, 4 error number.
@@ -386,8 +386,8 @@ namespace TelnoTo
             var parameters = requestItem.Parameters;
             
             RequestDataType requestDataType = IsUpdateSupported(method)
-                ? RequestDataType.RequestDataType_DataAndUpdates
-                : RequestDataType.RequestDataType_Data;
+                ? RequestDataType.HistoricalAndUpdates
+                : RequestDataType.HistoricalOnly;
 
             Request request = mRequestManager.CreateMethod(
                                                  mService,

@@ -24,7 +24,7 @@ namespace TelnoToTests {
         [TestMethod]
         public void TestProxyData() {
             RtdServerMethod quoteMethod = mMethods.FindMethod("Quote");
-            ProxyData proxyData = new ProxyData(quoteMethod, new String[] {"BHP|ASX|AUX", "NAB|ASX|AUX", "ANZ|ASX|AUX"});
+            ProxyData proxyData = new ProxyData(quoteMethod, new String[] {"BHP|ASX|AUX|Quote", "NAB|ASX|AUX|Quote", "ANZ|ASX|AUX|Quote"});
             proxyData.UseColumn(quoteMethod.GetColumnIndex("Security"));
             proxyData.UseColumn(quoteMethod.GetColumnIndex("Last"));
             proxyData.UseColumn(quoteMethod.GetColumnIndex("Market Cap"));
@@ -53,10 +53,10 @@ namespace TelnoToTests {
             proxyData.Init(extraData);
 
             List<int> columns = new List<int>() { quoteMethod.GetColumnIndex("Last"), quoteMethod.GetColumnIndex("Market Cap"), quoteMethod.GetColumnIndex("Security") };
-            object[] unmatchedRow = proxyData.GetRow("NAB|ASX|AUX", columns);
-            // "Market Cap" comes back null even though the extra data was given, while values from
-            // the main data are returned in the requested column order.
-            CollectionAssert.AreEqual(new object[] { 3487, null, "NAB" }, unmatchedRow);
+            object[] unmatchedRow = proxyData.GetRow("NAB|ASX|AUX|Quote", columns);
+            // "Market Cap" comes from the extra data by row position, and values from the main data
+            // are returned in the requested column order.
+            CollectionAssert.AreEqual(new object[] { 3487, 82883225700L, "NAB" }, unmatchedRow);
 
             ZalteRenData additionalData = new ZalteRenData();
             additionalData.mData = new object[,] { { "NAB", "ASX", "AUX", 3500 }};
@@ -65,8 +65,8 @@ namespace TelnoToTests {
             // Update replaces the cached values of the rows it holds; other rows are left as they
             // were.
             proxyData.Update(additionalData);
-            unmatchedRow = proxyData.GetRow("NAB|ASX|AUX", columns);
-            CollectionAssert.AreEqual(new object[] { 3500, null, "NAB" }, unmatchedRow);
+            unmatchedRow = proxyData.GetRow("NAB|ASX|AUX|Quote", columns);
+            CollectionAssert.AreEqual(new object[] { 3500, 82883225700L, "NAB" }, unmatchedRow);
         }
 
         [TestMethod]

@@ -1,0 +1,52 @@
+// Example host: plays Excel's part for the RTD server (and later the add-in) and the terminal's
+// part for the desktop web service, pumping the WinForms and WPF queues while it waits for typed
+// commands. Start: mono Host.exe rtd
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using System.Windows.Threading;
+
+namespace Host
+{
+    static class Program
+    {
+        static readonly BlockingCollection<string> s_lines = new BlockingCollection<string>();
+
+        [STAThread]
+        static int Main(string[] args)
+        {
+            string mode = args.Length > 0 ? args[0] : "";
+            Thread reader = new Thread(() => { string line; while ((line = Console.ReadLine()) != null) s_lines.Add(line); s_lines.CompleteAdding(); });
+            reader.IsBackground = true;
+            reader.Start();
+            switch (mode)
+            {
+                case "rtd": return new RtdHost().Run();
+                default:
+                    Console.WriteLine("usage: Host.exe rtd");
+                    return 2;
+            }
+        }
+
+        /// <summary>Pumps both queues until a typed line arrives; null at the end of input.</summary>
+        public static string ReadLine(Action idle)
+        {
+            while (true)
+            {
+                string line;
+                if (s_lines.TryTake(out line, 20)) return line;
+                if (s_lines.IsCompleted) return null;
+                Pump();
+                idle();
+            }
+        }
+
+        public static void Pump()
+        {
+            DispatcherFrame frame = new DispatcherFrame();
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+            Dispatcher.PushFrame(frame);
+            System.Windows.Forms.Application.DoEvents();
+        }
+    }
+}
