@@ -1,6 +1,5 @@
-// Example host: plays Excel's part for the RTD server (and later the add-in) and the terminal's
-// part for the desktop web service, pumping the WinForms and WPF queues while it waits for typed
-// commands. Start: mono Host.exe rtd
+// Example host: plays Excel's part for the RTD server and the add-in, pumping the WinForms and WPF
+// queues while it waits for typed commands. Start: mono Host.exe rtd|ribbon
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -22,8 +21,9 @@ namespace Host
             switch (mode)
             {
                 case "rtd": return new RtdHost().Run();
+                case "ribbon": return new RibbonHost().Run();
                 default:
-                    Console.WriteLine("usage: Host.exe rtd");
+                    Console.WriteLine("usage: Host.exe rtd|ribbon");
                     return 2;
             }
         }

@@ -2,8 +2,8 @@
 // table in Methods.xml (beside this assembly). Session starts issue keys that later requests are
 // checked against (an unknown key or desktop token gets error 25033); metadata comes from the table;
 // a data request returns the rows that match its parameters, paged by the header's page size; a
-// watched request gets an update whenever Publish changes one of its rows. Answers are delivered
-// in order on the server's own thread, as the terminal's client raises them.
+// watched request gets an update whenever Publish changes one of its rows; a method in NotEntitled
+// is refused. Answers are delivered in order on the server's own thread.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -21,6 +21,10 @@ namespace DfsCmd
         public const int ErrorSessionKeyInvalid = 25033;
         public const int ErrorInvalidMethod = 25001;
         public const int ErrorInvalidParameterValue = 25002;
+        public const int ErrorNotEntitled = 25003;
+
+        /// <summary>Methods that the signed-in user is not entitled to: their requests are refused.</summary>
+        public static readonly HashSet<string> NotEntitled = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         // Request status passed with each event.
         const int StatusPart = 1, StatusFinished = 2, StatusWatching = 3, StatusTerminated = 5;
@@ -209,6 +213,14 @@ namespace DfsCmd
             {
                 requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidMethod, "Invalid method [" + name + "]", name), true);
                 return;
+            }
+            lock (s_lock)
+            {
+                if (NotEntitled.Contains(method.Name))
+                {
+                    requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorNotEntitled, "Not entitled to [" + name + "]", name), true);
+                    return;
+                }
             }
             List<int> rows;
             string badValue;

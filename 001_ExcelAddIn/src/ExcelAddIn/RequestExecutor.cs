@@ -44,7 +44,7 @@ namespace ExcelAddIn
                         reqData.Request.StopWatchingUpdates();
                     }
 
-                    Request req = mRequestManager.CreateMethod("ZALNORO", "", reqData.RequestName);
+                    Request req = mRequestManager.CreateMethod("ZALNORO", "", reqData.RequestName, RequestDataType.HistoricalOnly);
 
                     foreach(var param in reqData.Parameters)
                     {
@@ -54,11 +54,11 @@ namespace ExcelAddIn
                     // Result callbacks are marshalled to the thread that created the executor.
                     req.DataReady += delegate
                     {
-                        mMainThreadDispatcher.BeginInvoke(reqData.Success);
+                        mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, reqData.Success);
                     };
                     req.DataError += delegate
                     {
-                        mMainThreadDispatcher.BeginInvoke(reqData.Error);
+                        mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, reqData.Error);
                     };
 
                     // Execute returns without blocking; results arrive later through DataReady or

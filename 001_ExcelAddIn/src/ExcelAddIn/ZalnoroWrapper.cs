@@ -79,7 +79,7 @@ namespace ExcelAddIn
         {
             // Raised through the dispatcher so LoggedOff handlers run on the main thread whatever
             // thread reported the logoff.
-            mMainThreadDispatcher.BeginInvoke(LoggedOff, null);
+            mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, LoggedOff);
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace ExcelAddIn
         private void OnLoggedInChanged()
         {
             // Force execution of LogInStateChanged on main Excel thread
-            mMainThreadDispatcher.BeginInvoke(new Action(
+            mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal, new Action(
                 () =>
                 {
                     RefreshAndCheckAvailableCommands();
@@ -135,7 +135,7 @@ namespace ExcelAddIn
         private void OnZalnoroClosed()
         {
             // Force execution onto main Excel thread
-            mMainThreadDispatcher.BeginInvoke(
+            mMainThreadDispatcher.BeginInvoke(DispatcherPriority.Normal,
                 new Action(
                     () =>
                     {

@@ -10,7 +10,6 @@ namespace Microsoft.Office.Core {
     /// </summary>
     [ComImportAttribute()]
     [GuidAttribute("000C0396-0000-0000-C000-000000000046")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     public interface IRibbonExtensibility {
         
         /// <summary>

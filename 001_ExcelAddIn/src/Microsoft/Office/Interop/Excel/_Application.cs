@@ -15,7 +15,6 @@ namespace Microsoft.Office.Interop.Excel {
     [ComImportAttribute()]
     [DefaultMemberAttribute("_Default")]
     [GuidAttribute("000208D5-0000-0000-C000-000000000046")]
-    [global::System.Runtime.InteropServices.TypeIdentifierAttribute()]
     public interface _Application {
         
         /// <summary>
