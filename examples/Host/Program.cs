@@ -1,5 +1,6 @@
 // Example host: plays Excel's part for the RTD server and the add-in, pumping the WinForms and WPF
-// queues while it waits for typed commands. Start: mono Host.exe rtd|ribbon
+// queues while it waits for typed commands, and the terminal's part for the desktop web service.
+// Start: mono Host.exe rtd|ribbon|web [settings]
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -15,6 +16,7 @@ namespace Host
         static int Main(string[] args)
         {
             string mode = args.Length > 0 ? args[0] : "";
+            if (mode == "web") return new WebHost().Run(args.Length > 1 ? args[1] : "");
             Thread reader = new Thread(() => { string line; while ((line = Console.ReadLine()) != null) s_lines.Add(line); s_lines.CompleteAdding(); });
             reader.IsBackground = true;
             reader.Start();
@@ -23,7 +25,7 @@ namespace Host
                 case "rtd": return new RtdHost().Run();
                 case "ribbon": return new RibbonHost().Run();
                 default:
-                    Console.WriteLine("usage: Host.exe rtd|ribbon");
+                    Console.WriteLine("usage: Host.exe rtd|ribbon|web [settings]");
                     return 2;
             }
         }

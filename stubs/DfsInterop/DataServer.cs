@@ -3,7 +3,8 @@
 // checked against (an unknown key or desktop token gets error 25033); metadata comes from the table;
 // a data request returns the rows that match its parameters, paged by the header's page size; a
 // watched request gets an update whenever Publish changes one of its rows; a method in NotEntitled
-// is refused. Answers are delivered in order on the server's own thread.
+// is refused. Answers are delivered in order on the server's own thread, as SDO variants
+// (RequestVariant) or as SOAP (RequestSoap; DataServer.Soap.cs).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ using System.Xml.Linq;
 
 namespace DfsCmd
 {
-    public static class DataServer
+    public static partial class DataServer
     {
         public const string DefaultServer = "local";
         public const int ErrorSessionKeyInvalid = 25033;
@@ -35,6 +36,8 @@ namespace DfsCmd
         const ushort F_FIELDNAME = 789, F_VALUE = 16;
 
         public enum MetaDataKind { Methods, Columns, Parameters }
+
+        static readonly Dictionary<string, ushort> s_headerIds = new Dictionary<string, ushort>(StringComparer.OrdinalIgnoreCase) { { "SessionKey", HdrSessionKey }, { "Identity", HdrIdentity }, { "PageSizeMaximum", HdrPageSize }, { "Watch", HdrWatch } };
 
         public class Column
         {
@@ -60,7 +63,7 @@ namespace DfsCmd
 
         class Watch
         {
-            public MetaDataSoapRequest Requester;
+            public Reply Reply;
             public Method Method;
             public List<int> Rows;
         }
@@ -128,7 +131,7 @@ namespace DfsCmd
                     watches = s_watches.Where(w => w.Value.Method == m && w.Value.Rows.Contains(row)).ToList();
                 }
                 foreach (KeyValuePair<string, Watch> w in watches)
-                    w.Value.Requester.OnUpdate(w.Key, StatusWatching, new object[] { new object[] { CodeWatching, null, null }, RowsSdo(m, new List<int> { row }) }, row);
+                    w.Value.Reply.Update(m, row);
             });
         }
 
@@ -136,7 +139,7 @@ namespace DfsCmd
         {
             if (token == null || token != DfsZalnoro.Application.Token)
             {
-                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", methodName), true);
+                new VariantReply { Requester = requester, RequestId = requestId }.Error(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", methodName);
                 return;
             }
             if (kind == MetaDataKind.Methods)
@@ -154,7 +157,7 @@ namespace DfsCmd
             Method method = Find(methodName);
             if (method == null)
             {
-                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidMethod, "Invalid method [" + methodName + "]", methodName), true);
+                new VariantReply { Requester = requester, RequestId = requestId }.Error(ErrorInvalidMethod, "Invalid method [" + methodName + "]", methodName);
                 return;
             }
             object sdo;
@@ -178,26 +181,29 @@ namespace DfsCmd
 
         internal static void Execute(MetaDataSoapRequest requester, string requestId, object[] request)
         {
-            string name = (string)request[0];
-            Dictionary<ushort, object> header = ReadHeader(request[1]);
-            Dictionary<string, List<string>> parameters = ReadParameters(request[2]);
+            Serve(new VariantReply { Requester = requester, RequestId = requestId }, (string)request[0], ReadHeader(request[1]), ReadParameters(request[2]));
+        }
+
+        /// <summary>A request as the terminal's client hands it on: the method, its header values by id and its parameters.</summary>
+        static void Serve(Reply reply, string name, Dictionary<ushort, object> header, Dictionary<string, List<string>> parameters)
+        {
             switch (name)
             {
                 case "ZalnoroSessionStart":
                     if (!parameters.ContainsKey("Password") || parameters["Password"][0] != DfsZalnoro.Application.Token)
-                        requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", name), true);
+                        reply.Error(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", name);
                     else
-                        requester.OnResponse(requestId, StatusFinished, Answer(NewKey(HdrIdentity)), false);
+                        reply.Key(name, HdrIdentity, NewKey());
                     return;
                 case "ServiceSessionStart":
                     if (!parameters.ContainsKey("ZALNOROSessionKey") || !IsValidKey(parameters["ZALNOROSessionKey"][0]))
-                        requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The session key is invalid", name), true);
+                        reply.Error(ErrorSessionKeyInvalid, "The session key is invalid", name);
                     else
-                        requester.OnResponse(requestId, StatusFinished, Answer(NewKey(HdrSessionKey)), false);
+                        reply.Key(name, HdrSessionKey, NewKey());
                     return;
                 case "RequestTerminate":
-                    lock (s_lock) s_watches.Remove(requestId);
-                    requester.OnResponse(requestId, StatusTerminated, null, false);
+                    lock (s_lock) s_watches.Remove(reply.RequestId);
+                    reply.Terminated();
                     return;
                 case "ZalnoroSessionEnd":
                     return;
@@ -205,20 +211,20 @@ namespace DfsCmd
             object key;
             if (!(header.TryGetValue(HdrIdentity, out key) || header.TryGetValue(HdrSessionKey, out key)) || !IsValidKey(key as string))
             {
-                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorSessionKeyInvalid, "The session key is invalid", name), true);
+                reply.Error(ErrorSessionKeyInvalid, "The session key is invalid", name);
                 return;
             }
             Method method = Find(name);
             if (method == null)
             {
-                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidMethod, "Invalid method [" + name + "]", name), true);
+                reply.Error(ErrorInvalidMethod, "Invalid method [" + name + "]", name);
                 return;
             }
             lock (s_lock)
             {
                 if (NotEntitled.Contains(method.Name))
                 {
-                    requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorNotEntitled, "Not entitled to [" + name + "]", name), true);
+                    reply.Error(ErrorNotEntitled, "Not entitled to [" + name + "]", name);
                     return;
                 }
             }
@@ -227,11 +233,11 @@ namespace DfsCmd
             lock (s_lock) rows = Match(method, parameters, out badValue);
             if (badValue != null)
             {
-                requester.OnResponse(requestId, StatusFinished, ErrorResponse(ErrorInvalidParameterValue, "No data for [" + badValue + "]", name), true);
+                reply.Error(ErrorInvalidParameterValue, "No data for [" + badValue + "]", name);
                 return;
             }
             int start;
-            lock (s_lock) if (!s_cursors.TryGetValue(requestId, out start)) start = 0;
+            lock (s_lock) if (!s_cursors.TryGetValue(reply.RequestId, out start)) start = 0;
             object pageSize;
             int size = header.TryGetValue(HdrPageSize, out pageSize) && pageSize is int && (int)pageSize > 0 ? (int)pageSize : int.MaxValue;
             List<int> page = rows.Skip(start).Take(size).ToList();
@@ -240,13 +246,55 @@ namespace DfsCmd
             bool watching = !more && method.Updates && header.TryGetValue(HdrWatch, out watch) && Convert.ToInt32(watch) != 0;
             lock (s_lock)
             {
-                if (more) s_cursors[requestId] = start + page.Count;
-                else s_cursors.Remove(requestId);
-                if (watching) s_watches[requestId] = new Watch { Requester = requester, Method = method, Rows = rows };
+                if (more) s_cursors[reply.RequestId] = start + page.Count;
+                else s_cursors.Remove(reply.RequestId);
+                if (watching) s_watches[reply.RequestId] = new Watch { Reply = reply, Method = method, Rows = rows };
             }
-            object nextBookmark = more && method.Columns.Any(c => c.Bookmark > 0) ? RowsSdo(method, new List<int> { rows[start + page.Count] }, c => c.Bookmark > 0) : null;
-            int code = more ? CodeMorePagesFollow : watching ? CodeGoingToWatch : CodeDataReady;
-            requester.OnResponse(requestId, StatusFinished, new object[] { new object[] { code, nextBookmark, null }, RowsSdo(method, page) }, false);
+            reply.Rows(name, method, page, more ? CodeMorePagesFollow : watching ? CodeGoingToWatch : CodeDataReady, more ? rows[start + page.Count] : -1);
+        }
+
+        /// <summary>How an answer goes back: as the SDO variants of RequestVariant, or as SOAP.</summary>
+        abstract class Reply
+        {
+            public MetaDataSoapRequest Requester;
+            public string RequestId;
+            public abstract void Error(int number, string message, string method);
+            public abstract void Key(string method, ushort fieldId, string key);
+            /// <summary>A page of rows; nextRow is the first row of the next page, or -1.</summary>
+            public abstract void Rows(string name, Method method, List<int> rows, int code, int nextRow);
+            public abstract void Update(Method method, int row);
+            public abstract void Terminated();
+        }
+
+        class VariantReply : Reply
+        {
+            public override void Error(int number, string message, string method)
+            {
+                object error = Sdo(new ushort[] { 720, 66, 3867, 2169, 940, 4889 }, new[] { "String", "Int32", "String", "String", "String", "String" },
+                    new List<object[]> { new object[] { message, number, "DataServer", "zalnoro", DefaultServer, method } });
+                Requester.OnResponse(RequestId, StatusFinished, Answer(error), true);
+            }
+
+            public override void Key(string method, ushort fieldId, string key)
+            {
+                Requester.OnResponse(RequestId, StatusFinished, Answer(Sdo(new[] { fieldId }, new[] { "String" }, new List<object[]> { new object[] { key } })), false);
+            }
+
+            public override void Rows(string name, Method method, List<int> rows, int code, int nextRow)
+            {
+                object nextBookmark = nextRow >= 0 && method.Columns.Any(c => c.Bookmark > 0) ? RowsSdo(method, new List<int> { nextRow }, c => c.Bookmark > 0) : null;
+                Requester.OnResponse(RequestId, StatusFinished, new object[] { new object[] { code, nextBookmark, null }, RowsSdo(method, rows) }, false);
+            }
+
+            public override void Update(Method method, int row)
+            {
+                Requester.OnUpdate(RequestId, StatusWatching, new object[] { new object[] { CodeWatching, null, null }, RowsSdo(method, new List<int> { row }) }, row);
+            }
+
+            public override void Terminated()
+            {
+                Requester.OnResponse(RequestId, StatusTerminated, null, false);
+            }
         }
 
         /// <summary>
@@ -292,11 +340,11 @@ namespace DfsCmd
             return row.TryGetValue(column, out value) ? value : null;
         }
 
-        static object NewKey(ushort fieldId)
+        static string NewKey()
         {
             string key = Guid.NewGuid().ToString();
             lock (s_lock) s_sessionKeyToToken[key] = DfsZalnoro.Application.Token;
-            return Sdo(new[] { fieldId }, new[] { "String" }, new List<object[]> { new object[] { key } });
+            return key;
         }
 
         /// <summary>A key is valid while the desktop token that it was issued under is current.</summary>
@@ -309,13 +357,6 @@ namespace DfsCmd
         static object[] Answer(object sdo)
         {
             return new object[] { new object[] { CodeDataReady, null, null }, sdo };
-        }
-
-        static object[] ErrorResponse(int number, string message, string method)
-        {
-            object error = Sdo(new ushort[] { 720, 66, 3867, 2169, 940, 4889 }, new[] { "String", "Int32", "String", "String", "String", "String" },
-                new List<object[]> { new object[] { message, number, "DataServer", "zalnoro", DefaultServer, method } });
-            return new object[] { new object[] { CodeDataReady, null, null }, error };
         }
 
         static object RowsSdo(Method method, List<int> rows, Func<Column, bool> which = null)

@@ -14,6 +14,8 @@ namespace DfsCmd
     {
         public event IMetaDataSoapRequestEvents_ResponseVariantEventHandler ResponseVariant;
         public event IMetaDataSoapRequestEvents_UpdateVariantEventHandler UpdateVariant;
+        public event IMetaDataSoapRequestEvents_ResponseSoapEventHandler ResponseSoap;
+        public event IMetaDataSoapRequestEvents_UpdateSoapEventHandler UpdateSoap;
 
         /// <summary>Request: { method name, header SDO, parameters SDO }.</summary>
         public void RequestVariant(string RequestId, object Request)
@@ -36,6 +38,30 @@ namespace DfsCmd
             DataServer.Post(() => DataServer.MetaData(this, RequestId, Password, Method, DataServer.MetaDataKind.Parameters));
         }
 
+        /// <summary>A SOAP envelope whose body names the method; answered through ResponseSoap/UpdateSoap.</summary>
+        public void RequestSoap(string RequestId, string Input)
+        {
+            DataServer.Post(() => DataServer.ExecuteSoap(this, RequestId, Input));
+        }
+
+        /// <summary>The WSDL of the methods, whose SOAP address is Url + "/SOAP.ASPX".</summary>
+        public void RequestWsdl(string RequestId, string Service, string Server, string Password, string AuthenticationType, bool ShowHidden, string Url)
+        {
+            DataServer.Post(() => DataServer.Describe(this, RequestId, Password, ShowHidden, Url));
+        }
+
+        /// <summary>The method reference document of the methods.</summary>
+        public void RequestMethodReference(string RequestId, string Service, string Server, string Password, string AuthenticationType, bool ShowHidden)
+        {
+            DataServer.Post(() => DataServer.Describe(this, RequestId, Password, ShowHidden, null));
+        }
+
+        /// <summary>The MethodInfo document of a method, or "" for an unknown one.</summary>
+        public string GetMethodInformation(string Method)
+        {
+            return DataServer.MethodInformation(Method);
+        }
+
         public string GetDefaultServer(string Service)
         {
             return DataServer.DefaultServer;
@@ -49,6 +75,16 @@ namespace DfsCmd
         internal void OnUpdate(string requestId, int status, object update, int rowId)
         {
             UpdateVariant?.Invoke(requestId, status, update, rowId, 0);
+        }
+
+        internal void OnResponseSoap(string requestId, int status, string output, bool isError)
+        {
+            ResponseSoap?.Invoke(requestId, status, output, isError ? 1 : 0);
+        }
+
+        internal void OnUpdateSoap(string requestId, int status, string update, int rowId)
+        {
+            UpdateSoap?.Invoke(requestId, status, update, rowId, 0);
         }
     }
 }

@@ -26,7 +26,7 @@ namespace QuaveTix
     public bool UpdateOnly { get; private set; }
     public bool Consolidate { get; private set; }
     public string FinishedReason { get; private set; }
-    public LanlarelCmd.MetaDataSoapRequest DataObject { get; set; }
+    public DfsCmd.MetaDataSoapRequest DataObject { get; set; }
     public RequestStatus Status { get; set; }
     public WorkItem WorkItem { get; set; }
     public DateTime ExpiryTime { get; set; }
