@@ -63,27 +63,27 @@ internal unsafe partial class Module1
     [ReliabilityContract(System.Runtime.ConstrainedExecution.Consistency.WillNotCorruptState, System.Runtime.ConstrainedExecution.Cer.Success)]
     public static extern void* EncodePointer(void* _Ptr);
 
-    [DllImport("", EntryPoint="       bsh?CString@ATL@@QAE@PB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsh?CString@ATL@@QAE@PB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* NativeStringConstruct(NativeString* p0, char* p1);
 
-    [DllImport("", EntryPoint="       bsiAfxGetStringManager@@YAPAUIAtlStringMgr@ATL@@XZ", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsiAfxGetStringManager@@YAPAUIAtlStringMgr@ATL@@XZ", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern ATL.IAtlStringMgr* AfxGetStringManager();
 
-    [DllImport("", EntryPoint="       bsi?CString@ATL@@QAE@PB_WI@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsi?CString@ATL@@QAE@PB_WI@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern ATL.bp* AnsiStringConstruct(ATL.bp* p0, ATL.IAtlStringMgr* p1);
 
-    [DllImport("", EntryPoint="        ?CString@ATL@@QAE@PB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?CString@ATL@@QAE@PB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AnsiStringDestroy(ATL.bp* p0);
 
-    [DllImport("", EntryPoint="        ?~CString@ATL@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?~CString@ATL@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void NativeStringDestroy(NativeString* p0);
@@ -100,17 +100,17 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern int NativeStringConcat(NativeString* p0, NativeString* p1, NativeString* p2);
 
-    [DllImport("", EntryPoint="       bso?Left@?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QBE?AV12@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bso?Left@?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QBE?AV12@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* NativeStringAssign(NativeString* p0);
 
-    [DllImport("", EntryPoint="       bsoAfxThrowInvalidArgException@@YAXXZ", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsoAfxThrowInvalidArgException@@YAXXZ", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowInvalidArgException();
 
-    [DllImport("", EntryPoint="        ??B?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QBEPB_WXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??B?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QBEPB_WXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* AnsiStringBuffer(ATL.bp* p0);
@@ -119,27 +119,27 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern int NativeStringTokenize(NativeString* p0, CStringArray* p1);
 
-    [DllImport("", EntryPoint="       bsr??1?$CAtlArray@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@V?$ElementTraits@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@2@@ATL@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsr??1?$CAtlArray@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@V?$ElementTraits@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@2@@ATL@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StringArrayDestroy(CStringArray* p0);
 
-    [DllImport("", EntryPoint="       bss??4?$CAtlArray@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@V?$ElementTraits@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@2@@ATL@@QAEAAV012@ABV012@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bss??4?$CAtlArray@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@V?$ElementTraits@V?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@2@@ATL@@QAEAAV012@ABV012@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern CStringArray* StringArrayCopy(CStringArray* p0);
 
-    [DllImport("", EntryPoint="       bsuWrappedAtlTrace", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsuWrappedAtlTrace", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void* AllocateBlock(uint p0);
 
-    [DllImport("", EntryPoint="       bsv?", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsv?", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void VerifyMon3(sbyte* p0, sbyte* p1, sbyte* p2, sbyte* p3, int p4, sbyte* p5, CUpdatableMonitorWithCount* p6);
 
-    [DllImport("", EntryPoint="        bsvNzUtils", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bsvNzUtils", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void MonitorUpdate(CUpdatableMonitor* p0);
@@ -149,7 +149,7 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int GetObjectA(void* p0, int p1, void* p2);
 
-    [DllImport("", EntryPoint="        bswCColorScheme", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bswCColorScheme", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern CBrush* GetSchemeBrush(Zalnoro.CColorScheme* p0, uint p1);
@@ -158,453 +158,453 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern int SubclassDialogItem(CWnd* p0, int p1);
 
-    [DllImport("", EntryPoint="       bsyAfxGetNamedFont", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bsyAfxGetNamedFont", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void GetSchemeFont(Zalnoro.CColorScheme* p0, tagLOGFONTA* p1, uint p2);
 
-    [DllImport("", EntryPoint="        bszAfxGetSysColorBrush", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bszAfxGetSysColorBrush", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern uint GetSchemeColor(Zalnoro.CColorScheme* p0, uint p1);
 
-    [DllImport("", EntryPoint="        ?Right@?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QBE?AV12@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?Right@?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QBE?AV12@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* NativeStringAssign(NativeString* p0, NativeString* p1);
 
-    [DllImport("", EntryPoint="        ?GetBuffer@?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QAEPA_WH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?GetBuffer@?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@QAEPA_WH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AnsiStringReleaseBuffer(ATL.bp* p0, int p1);
 
-    [DllImport("", EntryPoint="        ?GetBuffer@?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@QAEPADH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?GetBuffer@?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@QAEPADH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* AnsiStringGetBuffer(ATL.bp* p0, int p1);
 
-    [DllImport("", EntryPoint="        btc??3@YAXPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        btc??3@YAXPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void FreeBlock(void* p0);
 
-    [DllImport("", EntryPoint="        WideCharToMultiByte", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        WideCharToMultiByte", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int WideCharToMultiByte(uint p0, uint p1, char* p2, int p3, sbyte* p4, int p5, sbyte* p6, int* p7);
 
-    [DllImport("", EntryPoint="        ??_MCDfsTracer@@SAPAV0@XZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??_MCDfsTracer@@SAPAV0@XZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CDfsTracer* GetTracer();
 
-    [DllImport("", EntryPoint="       btePrintDfsTracerLine", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btePrintDfsTracerLine", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void TraceLine(CTraceLevel p0, NativeString* p1);
 
-    [DllImport("", EntryPoint="       ?IsEnabled@CDfsTracer@@SAHW4CTraceLevel@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?IsEnabled@CDfsTracer@@SAHW4CTraceLevel@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int IsTraceEnabled(CTraceLevel p0);
 
-    [DllImport("", EntryPoint="       bteWrappedPrintDfsTracerLine", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bteWrappedPrintDfsTracerLine", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void TraceLine(uint p0, NativeString* p1);
 
-    [DllImport("", EntryPoint="       btfWrappedIsEnabled", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btfWrappedIsEnabled", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int IsTraceEnabled(uint p0);
 
-    [DllImport("", EntryPoint="       ?FormatLine@CDfsTracer@@QAE?AVCString@ATL@@PB_WZZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?FormatLine@CDfsTracer@@QAE?AVCString@ATL@@PB_WZZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern boost.bz* FormatTraceLine(Zalnoro.CDfsTracer* p0, boost.bz* p1, NativeString* p2);
 
-    [DllImport("", EntryPoint="      ?AddRef@CDfsTracer@@QAEKXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      ?AddRef@CDfsTracer@@QAEKXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern uint TracerAddRef(Zalnoro.CDfsTracer* p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="        bti??H@YA?AVCString@ATL@@ABV01@PB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bti??H@YA?AVCString@ATL@@ABV01@PB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* NativeStringAssign(NativeString* p0, char* p1, int p2);
 
-    [DllImport("", EntryPoint="        btj?cout@std@@3V?$basic_ostream@DU?$char_traits@D@std@@@1@A", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        btj?cout@std@@3V?$basic_ostream@DU?$char_traits@D@std@@@1@A", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cr* StreamWrite(std.cr* p0, ulong p1);
 
-    [DllImport("", EntryPoint="         bti?cout@std@@3V?$basic_ostream@DU?$char_traits@D@std@@@1@A", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="         bti?cout@std@@3V?$basic_ostream@DU?$char_traits@D@std@@@1@A", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cr* StreamWrite(std.cr* p0, int p1);
 
-    [DllImport("", EntryPoint="        ??6std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??6std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cr* StreamWriteInt32(std.cr* p0, int p1);
 
-    [DllImport("", EntryPoint="        bti?cout@std@@3V?$basic_ostream@DU?$char_traits@D@std@@@1@A", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bti?cout@std@@3V?$basic_ostream@DU?$char_traits@D@std@@@1@A", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cr* StreamWrite(std.cr* p0, ushort p1);
 
-    [DllImport("", EntryPoint="       ??$?6U?$char_traits@D@std@@@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@PB_N@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??$?6U?$char_traits@D@std@@@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@PB_N@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StreamWriteBytes(byte* p0, uint p1, std.cr* p2);
 
-    [DllImport("", EntryPoint="       bti??6std??$?6U?$char_traits@D@std@@@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@PB_N@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bti??6std??$?6U?$char_traits@D@std@@@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@PB_N@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cr* StreamWrite(std.cr* p0, uint p1);
 
-    [DllImport("", EntryPoint="        btk??6std??$?6U?$char_traits@D@std@@@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@P6AV10@AAV10@@Z@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        btk??6std??$?6U?$char_traits@D@std@@@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@P6AV10@AAV10@@Z@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StreamWriteByte(byte p0, std.cr* p1);
 
-    [DllImport("", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@G00HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@G00HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, Zalnoro.CSDO* p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="       ??0CPData@Zalnoro@@QAE@PAVCSDO@1@G_NPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??0CPData@Zalnoro@@QAE@PAVCSDO@1@G_NPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, [MarshalAs(UnmanagedType.U1)] bool p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="        btlbtlbtlbtl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GPAVCDFSDateTime@1@PAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        btlbtlbtlbtl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GPAVCDFSDateTime@1@PAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, Zalnoro.CDFSDateTime* p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="        btlbtl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GJPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        btlbtl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GJPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, long p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="       btltbtltbtltbtltbtl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GDPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btltbtltbtltbtltbtl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GDPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, sbyte p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, int p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GNPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GNPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, double p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GFPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@GFPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, short p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@G@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btl??0CPData@Zalnoro@@QAE@PAVCSDO@1@G@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateNullField(Zalnoro.CSDO* p0, ushort p1, int p2);
 
-    [DllImport("", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GPBG0HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GPBG0HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateField(Zalnoro.CSDO* p0, ushort p1, NativeString* p2, Zalnoro.CPData* p3, int p4, int p5);
 
-    [DllImport("", EntryPoint="       btn??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAV01@0HHH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btn??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAV01@0HHH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, Zalnoro.CSDO* p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       btn??0CPData@Zalnoro@@QAE@PAVCSDO@1@GH_NPAV01@HHH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btn??0CPData@Zalnoro@@QAE@PAVCSDO@1@GH_NPAV01@HHH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, [MarshalAs(UnmanagedType.U1)] bool p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="        ?malloc@@YAPAXI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?malloc@@YAPAXI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void* malloc(uint p0);
 
-    [DllImport("", EntryPoint="        bto??$?6DU?$char_traits@D@std@@V01@D@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@V?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bto??$?6DU?$char_traits@D@std@@V01@D@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@V?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.bq* StreamToString(std.bq* p0, std.ef* p1);
 
-    [DllImport("", EntryPoint="       btp??$?6DU?$char_traits@D@std@@V01@D@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@V?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btp??$?6DU?$char_traits@D@std@@V01@D@std@@YAAAV?$basic_ostream@DU?$char_traits@D@std@@@0@AAV10@V?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@0@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern testing.AssertionResult* AssertStringsEqual(testing.AssertionResult* p0, sbyte* p1, sbyte* p2, std.bq* p3, std.bq* p4, [MarshalAs(UnmanagedType.U1)] bool p5);
 
-    [DllImport("", EntryPoint="      btq?GetIsoLength@CStringTraitsT@D@ATL@@SAAEAAV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@J@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      btq?GetIsoLength@CStringTraitsT@D@ATL@@SAAEAAV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@J@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cs* StringStreamWrite(std.cs* p0, long p1);
 
-    [DllImport("", EntryPoint="       btrbsbtibsc__ExceptionPtrDestroy", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btrbsbtibsc__ExceptionPtrDestroy", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.cr* StreamWrite(std.cr* p0, double p1);
 
-    [DllImport("", EntryPoint="       bts__std_exception_destroy", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bts__std_exception_destroy", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void __std_exception_destroy(__std_exception_data* p0);
 
-    [DllImport("", EntryPoint="        bts?Clear@EventWaitInfo@mpl@IR@@QAEXXZbts@@YA_NXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bts?Clear@EventWaitInfo@mpl@IR@@QAEXXZbts@@YA_NXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.eg* StringBufferConstruct(std.eg* p0);
 
-    [DllImport("", EntryPoint="       btr?Init@EventWaitInfo@mpl@IR@@QAE_NXZbtr@@YAXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btr?Init@EventWaitInfo@mpl@IR@@QAE_NXZbtr@@YAXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.ev* OutputStreamConstruct(std.ev* p0, std.eh* p1, int p2);
 
-    [DllImport("", EntryPoint="       bs??0exception@std@@QAE@XZbs@@YAXPAXIPAU_s__ThrowInfo@@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bs??0exception@std@@QAE@XZbs@@YAXPAXIPAU_s__ThrowInfo@@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.eh* StreamBufferConstruct(std.eh* p0);
 
-    [DllImport("", EntryPoint="       ??0?$auto_ptr@C@std@@QAE@PAC@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??0?$auto_ptr@C@std@@QAE@PAC@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern testing.AssertionResult* AssertionSuccess(testing.AssertionResult* p0);
 
-    [DllImport("", EntryPoint="      ?AllocSysString@?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@QBEPADXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      ?AllocSysString@?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@QBEPADXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* NativeStringAssign(NativeString* p0, sbyte* p1, int p2);
 
-    [DllImport("", EntryPoint="        ?CString@ATL@@QAE@ABV01@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?CString@ATL@@QAE@ABV01@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* NativeStringConstruct(NativeString* p0, NativeString* p1);
 
-    [DllImport("", EntryPoint="       bvuWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvuWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern uint ArchiveRead(CArchive* p0, void* p1, uint p2);
 
-    [DllImport("", EntryPoint="       ??3@YAXPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??3@YAXPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void free(void* p0);
 
-    [DllImport("", EntryPoint="       btwWrappedAtlTraceTime", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btwWrappedAtlTraceTime", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern uint AfxReadStringLength(CArchive* p0, int* p1);
 
-    [DllImport("", EntryPoint="       btx??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHJPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btx??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHJPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, long p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       bty??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHDPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bty??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHDPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, sbyte p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       btz??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHFPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       btz??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHFPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, short p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       buaWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       buaWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, bool* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="      bubWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      bubWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, long* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="      bucWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      bucWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, Zalnoro.CSDO* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="      budWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      budWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, sbyte* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="      bueWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      bueWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, short* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="      ?AllocSysString@?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@QAEPADXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      ?AllocSysString@?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@QAEPADXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* AssertionMessage(testing.AssertionResult* p0);
 
-    [DllImport("", EntryPoint="       bu??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAD0HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bu??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAD0HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, sbyte* p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       butbutbutWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       butbutbutWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void OutputStreamDestroy(std.ev* p0);
 
-    [DllImport("", EntryPoint="       buzWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       buzWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* StreamBufferReadStart(std.eh* p0);
 
-    [DllImport("", EntryPoint="bvaWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="bvaWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* StreamBufferReadPos(std.eh* p0);
 
-    [DllImport("", EntryPoint="      bvbWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      bvbWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StreamBufferDestroy(std.eh* p0);
 
-    [DllImport("", EntryPoint="       bvcWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvcWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* StreamBufferWritePos(std.eh* p0);
 
-    [DllImport("", EntryPoint="       bvdWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvdWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* StreamBufferWriteEnd(std.eh* p0);
 
-    [DllImport("", EntryPoint="       bveWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bveWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* StreamBufferReadEnd(std.eh* p0);
 
-    [DllImport("", EntryPoint="btrbsbtibsc__ExceptionPtrDestroybtsbtbsc__ExceptionPtrDestroybtubfbScopedLoggerHelperContextbft", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="btrbsbtibsc__ExceptionPtrDestroybtsbtbsc__ExceptionPtrDestroybtubfbScopedLoggerHelperContextbft", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte* StreamBufferStart(std.eh* p0);
 
-    [DllImport("", EntryPoint="btgbthbtibsc__ExceptionPtrDestroybtsbtbsc__ExceptionPtrDestroybtubfbScopedLoggerHelperContextbftybwybxb__ExceptionPtrCreatewb__ExceptionPtrCopybyb", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="btgbthbtibsc__ExceptionPtrDestroybtsbtbsc__ExceptionPtrDestroybtubfbScopedLoggerHelperContextbftybwybxb__ExceptionPtrCreatewb__ExceptionPtrCopybyb", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StreamBufferSetRead(std.eh* p0, sbyte* p1, sbyte* p2, sbyte* p3);
 
-    [DllImport("", EntryPoint="btibsc__ExceptionPtrDestroybtsbtbsc__ExceptionPtrDestroybtubfbScopedLoggerHelperContextbftybwybxb__ExceptionPtrCreatewb__ExceptionPtrCopybyb", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="btibsc__ExceptionPtrDestroybtsbtbsc__ExceptionPtrDestroybtubfbScopedLoggerHelperContextbftybwybxb__ExceptionPtrCreatewb__ExceptionPtrCopybyb", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StreamBufferSetWrite(std.eh* p0, sbyte* p1, sbyte* p2);
 
-    [DllImport("", EntryPoint="       bui?Init@EventWaitInfo@mpl@IR@@QAE_NXZbui@@YAXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bui?Init@EventWaitInfo@mpl@IR@@QAE_NXZbui@@YAXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void StringBufferDestroy(std.eg* p0);
 
-    [DllImport("", EntryPoint="       ?operator<<@Message@internal@testing@@QAAAAV123@D@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?operator<<@Message@internal@testing@@QAAAAV123@D@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void MessageDestroy(testing.Message* p0);
 
-    [DllImport("", EntryPoint="       ??0Message@internal@testing@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??0Message@internal@testing@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern testing.Message* MessageConstruct(testing.Message* p0);
 
-    [DllImport("", EntryPoint="        ??1AssertHelper@internal@testing@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??1AssertHelper@internal@testing@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AssertHelperDestroy(testing.@internal.AssertHelper* p0);
 
-    [DllImport("", EntryPoint="      bum??$bsh@PADPADPAD@internal@testing@@YA?AV?$AssertionResult@$0A@@01@_NPB_WAAV?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@PBD3H@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      bum??$bsh@PADPADPAD@internal@testing@@YA?AV?$AssertionResult@$0A@@01@_NPB_WAAV?$CStringT@DV?$StrTraitMFC@DV?$ChTraitsCRT@D@ATL@@@ATL@@@ATL@@PBD3H@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern std.bq* GetFailureMessage(std.bq* p0, testing.AssertionResult* p1, sbyte* p2, sbyte* p3, sbyte* p4);
 
-    [DllImport("", EntryPoint="       bun??0AssertHelper@internal@testing@@QAE@W4Type@TestPartResult@1@PADH1@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bun??0AssertHelper@internal@testing@@QAE@W4Type@TestPartResult@1@PADH1@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern testing.@internal.AssertHelper* AssertHelperConstruct(testing.@internal.AssertHelper* p0, testing.TestPartResult.Type p1, sbyte* p2, int p3, sbyte* p4);
 
-    [DllImport("", EntryPoint="        ??6AssertHelper@internal@testing@@QBEXABVMessage@12@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??6AssertHelper@internal@testing@@QBEXABVMessage@12@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AssertHelperAssign(testing.@internal.AssertHelper* p0, testing.Message* p1);
 
-    [DllImport("", EntryPoint="        ??9AssertionResult@testing@@QBE_NXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??9AssertionResult@testing@@QBE_NXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern bool AssertionPassed(testing.AssertionResult* p0);
 
-    [DllImport("", EntryPoint="        ??0AssertionResult@testing@@QAE@ABV01@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??0AssertionResult@testing@@QAE@ABV01@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AssertionDestroy(testing.AssertionResult* p0);
 
-    [DllImport("", EntryPoint="        bur?", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bur?", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void ReportFailure(sbyte* p0);
 
-    [DllImport("", EntryPoint="       ?memmove@@YAPAXPAXPBXI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?memmove@@YAPAXPAXPBXI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void* memmove(void* p0, void* p1, uint p2);
 
-    [DllImport("", EntryPoint="       bus?Get@BufferedFileWriter@thor_framework@Zalnoro@@QAEXPADI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bus?Get@BufferedFileWriter@thor_framework@Zalnoro@@QAEXPADI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void RaiseStringError(sbyte* p0);
 
-    [DllImport("", EntryPoint="       but?clear@?$vector@_NV?$allocator@_N@std@@@std@@QAEXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       but?clear@?$vector@_NV?$allocator@_N@std@@@std@@QAEXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void ThrowBadArrayLength();
 
-    [DllImport("", EntryPoint="      ?__CxxUnregisterExceptionObject@@YAXPAXH@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      ?__CxxUnregisterExceptionObject@@YAXPAXH@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-    [DllImport("", EntryPoint="       ?__CxxQueryExceptionSize@@YAHXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?__CxxQueryExceptionSize@@YAHXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int __CxxQueryExceptionSize();
 
-    [DllImport("", EntryPoint="       ?__CxxDetectRethrow@@YAHPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?__CxxDetectRethrow@@YAHPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int __CxxDetectRethrow(void* p0);
 
-    [DllImport("", EntryPoint="        ?__CxxRegisterExceptionObject@@YAHPAXPAU_EXCEPTION_RECORD@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?__CxxRegisterExceptionObject@@YAHPAXPAU_EXCEPTION_RECORD@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-    [DllImport("", EntryPoint="       ?__CxxExceptionFilter@@YAHPAX0HPAU_EXCEPTION_POINTERS@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?__CxxExceptionFilter@@YAHPAX0HPAU_EXCEPTION_POINTERS@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
 
-    [DllImport("", EntryPoint="        ?_CxxThrowException@@YGXPAXPBU_s__ThrowInfo@@@Z", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?_CxxThrowException@@YGXPAXPBU_s__ThrowInfo@@@Z", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-    [DllImport("", EntryPoint="       ?_invalid_parameter_noinfo_noreturn@@YGXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?_invalid_parameter_noinfo_noreturn@@YGXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _invalid_parameter_noinfo_noreturn();
 
-    [DllImport("", EntryPoint="       ?_invalid_parameter@@YGXPB_WEH0IPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?_invalid_parameter@@YGXPB_WEH0IPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void* GetInvalidParameterHandler();
@@ -617,233 +617,233 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern void delete(void* p0, uint p1);
 
-    [DllImport("", EntryPoint="      ?TearDown@Test@testing@@UAEXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="      ?TearDown@Test@testing@@UAEXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void TestDestroy(testing.Test* p0);
 
-    [DllImport("", EntryPoint="       ??0Test@testing@@UAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??0Test@testing@@UAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern testing.Test* TestConstruct(testing.Test* p0);
 
-    [DllImport("", EntryPoint="        bux??4CPData@Zalnoro@@QAEAAV01@PBE@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bux??4CPData@Zalnoro@@QAEAAV01@PBE@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetField(Zalnoro.CSDO* p0, ushort p1, int p2, int p3);
 
-    [DllImport("", EntryPoint="       buy??4CPData@Zalnoro@@QAEAAV01@PBGPBGPAU_SYSTEMTIME@@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       buy??4CPData@Zalnoro@@QAEAAV01@PBGPBGPAU_SYSTEMTIME@@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetField(Zalnoro.CSDO* p0, ushort p1, Zalnoro.CDFSDateTime* p2, int p3);
 
-    [DllImport("", EntryPoint="        buy??4CPData@Zalnoro@@QAEAAV01@JPBG@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        buy??4CPData@Zalnoro@@QAEAAV01@JPBG@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetField(Zalnoro.CSDO* p0, ushort p1, long p2, int p3);
 
-    [DllImport("", EntryPoint="       bxu??4CPData@Zalnoro@@QAEAAV01@PBE@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bxu??4CPData@Zalnoro@@QAEAAV01@PBE@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetFieldValue(Zalnoro.CSDO* p0, ushort p1, int p2, int p3);
 
-    [DllImport("", EntryPoint="       buy??4CPData@Zalnoro@@QAEAAV01@PBGN@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       buy??4CPData@Zalnoro@@QAEAAV01@PBGN@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetField(Zalnoro.CSDO* p0, ushort p1, double p2, int p3);
 
-    [DllImport("", EntryPoint="       buy??4CPData@Zalnoro@@QAEAAV01@PBG0@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       buy??4CPData@Zalnoro@@QAEAAV01@PBG0@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetField(Zalnoro.CSDO* p0, ushort p1, ushort p2, int p3);
 
-    [DllImport("", EntryPoint="        buy??4CPData@Zalnoro@@QAEAAV01@PBG$$QA$$T@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        buy??4CPData@Zalnoro@@QAEAAV01@PBG$$QA$$T@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int SetField(Zalnoro.CSDO* p0, ushort p1, NativeString* p2, int p3);
 
-    [DllImport("", EntryPoint="       buz??$BuildFieldName@_W@Zalnoro@@YA?AV?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@V?$CSDO@_W@0@AAV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@PBDK_N@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       buz??$BuildFieldName@_W@Zalnoro@@YA?AV?$CStringT@_WV?$StrTraitMFC@_WV?$ChTraitsCRT@_W@ATL@@@ATL@@@ATL@@V?$CSDO@_W@0@AAV?$basic_string@DU?$char_traits@D@std@@V?$allocator@D@2@@std@@PBDK_N@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern NativeString* BuildFieldName(Zalnoro.CSDO* p0, NativeString* p1, sbyte* p2, int p3, int p4);
 
-    [DllImport("", EntryPoint="        bva??$?8C@std@@YA_NABV?$auto_ptr@U_EXCEPTION_POINTERS@@@0@0@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bva??$?8C@std@@YA_NABV?$auto_ptr@U_EXCEPTION_POINTERS@@@0@0@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     [return: MarshalAs(UnmanagedType.U1)]
     internal static extern bool SdoEquals(Zalnoro.CSDO* p0, Zalnoro.CSDO* p1);
 
-    [DllImport("", EntryPoint="        bvdbvaWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bvdbvaWrappedAtlTraceTime", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int GetFieldIds(Zalnoro.CSDO* p0, CWordArray* p1);
 
-    [DllImport("", EntryPoint="        ?GetCPData@Zalnoro@@QAAPAVCPData@1@G@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?GetCPData@Zalnoro@@QAAPAVCPData@1@G@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetFieldData(Zalnoro.CSDO* p0, ushort p1);
 
-    [DllImport("", EntryPoint="         ?Delete@CSDO@Zalnoro@@QAEHPAVCPData@2@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="         ?Delete@CSDO@Zalnoro@@QAEHPAVCPData@2@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int DeleteField(Zalnoro.CSDO* p0, ushort p1, Zalnoro.CPData* p2);
 
-    [DllImport("", EntryPoint="       bve?Delete@CSDO@Zalnoro@@QAEHGJPAVCPData@2@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bve?Delete@CSDO@Zalnoro@@QAEHGJPAVCPData@2@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int DeleteRowField(Zalnoro.CSDO* p0, ushort p1, int p2, Zalnoro.CPData* p3);
 
-    [DllImport("", EntryPoint="       ?erase@BasicMap@@QAEHPB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?erase@BasicMap@@QAEHPB_W@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int EncodeSdo(Zalnoro.CSDO* p0, sbyte* p1, int p2, Zalnoro.CSDO.EncodeType* p3, CWordArray* p4, int p5);
 
-    [DllImport("", EntryPoint="       bvf?OnCmd_Register_Unique@CSecChildView@Command@Zalnoro@@EAEX_NPAVBotCmd@3@K@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvf?OnCmd_Register_Unique@CSecChildView@Command@Zalnoro@@EAEX_NPAVBotCmd@3@K@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int ParseAnsiInt(ATL.bp* p0);
 
-    [DllImport("", EntryPoint="       ?get_UTCOffset@Profiling@Zalnoro@@SAK_K@Z", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?get_UTCOffset@Profiling@Zalnoro@@SAK_K@Z", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowArchiveException(int p0, sbyte* p1);
 
-    [DllImport("", EntryPoint="       bvg?EnsureWrite@CArchive@@QAEXH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvg?EnsureWrite@CArchive@@QAEXH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void ArchiveEnsureWrite(CArchive* p0, uint p1);
 
-    [DllImport("", EntryPoint="       bvh?CheckCount@CArchive@@QAEXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvh?CheckCount@CArchive@@QAEXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void ArchiveCheckCount(CArchive* p0);
 
-    [DllImport("", EntryPoint="       ?Init@CArchive@@QAEXAAVCFile@@IHPAX@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?Init@CArchive@@QAEXAAVCFile@@IHPAX@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern CArchive* ArchiveConstruct(CArchive* p0, CFile* p1, uint p2, int p3, void* p4);
 
-    [DllImport("", EntryPoint="       bvj?Init@CMemFile@@QAEXPEBI00@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvj?Init@CMemFile@@QAEXPEBI00@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void MemFileAttach(CMemFile* p0, byte* p1, uint p2, uint p3);
 
-    [DllImport("", EntryPoint="       bvk?Init@CSharedFile@@QAEXI@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvk?Init@CSharedFile@@QAEXI@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void SharedFileDestroy(CSharedFile* p0);
 
-    [DllImport("", EntryPoint="        ??0CSharedFile@@QAE@IID@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??0CSharedFile@@QAE@IID@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern CSharedFile* SharedFileConstruct(CSharedFile* p0, uint p1, uint p2);
 
-    [DllImport("", EntryPoint="       ?AfxInitialize@@YGHHK@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?AfxInitialize@@YGHHK@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int DecodeSdo(Zalnoro.CSDO* p0, NativeString* p1, Zalnoro.CSDO.EncodeType p2, CWordArray* p3, int p4, Zalnoro.CSDO* p5);
 
-    [DllImport("", EntryPoint="        ??4CPData@Zalnoro@@QAEAAV01@PBN@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??4CPData@Zalnoro@@QAEAAV01@PBN@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, double p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       bvnbvmbvo??4CPData@Zalnoro@@QAEAAV01@PBE@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvnbvmbvo??4CPData@Zalnoro@@QAEAAV01@PBE@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, double* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHHPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHHPAV01@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, int p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       bwnbwmbwo?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bwnbwmbwo?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, int* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAVCDFSDateTime@1@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAVCDFSDateTime@1@HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, Zalnoro.CDFSDateTime* p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       bwnbwmbwo?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bwnbwmbwo?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, Zalnoro.CDFSDateTime* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAG0HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??0CPData@Zalnoro@@QAE@PAVCSDO@1@GHPAG0HH@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* CreateRowField(Zalnoro.CSDO* p0, ushort p1, int p2, NativeString* p3, Zalnoro.CPData* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       bwnbwmbwo?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bwnbwmbwo?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CPData* GetRowField(Zalnoro.CSDO* p0, ushort p1, int p2, NativeString* p3, Zalnoro.CPData* p4, int* p5);
 
-    [DllImport("", EntryPoint="       bwn??0?$CSDOT@E@@QAE@I@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bwn??0?$CSDOT@E@@QAE@I@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void SdoDestroy(Zalnoro.CSDO* p0);
 
-    [DllImport("", EntryPoint="       ?AfxThrowMemoryException@@YGXXZ", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?AfxThrowMemoryException@@YGXXZ", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowMemoryException();
 
-    [DllImport("", EntryPoint="       ?AfxThrowOleException@@YGXJ@Z", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?AfxThrowOleException@@YGXJ@Z", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void AfxThrowOleException(int p0);
 
-    [DllImport("", EntryPoint="        bwo??4CPData@Zalnoro@@QAEAAV01@PBD@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        bwo??4CPData@Zalnoro@@QAEAAV01@PBD@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int RemoveField(Zalnoro.CSDO* p0, ushort p1, Zalnoro.CPData* p2);
 
-    [DllImport("", EntryPoint="       bwp?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bwp?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void CopyFields(Zalnoro.CSDO* p0, int p1, Zalnoro.CSDO* p2, CWordArray* p3, int p4, [MarshalAs(UnmanagedType.U1)] bool p5);
 
-    [DllImport("", EntryPoint="       bvq?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvq?", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void CopyRowFields(Zalnoro.CSDO* p0, int p1, Zalnoro.CSDO* p2, int p3, CWordArray* p4, int p5, int p6, int p7);
 
-    [DllImport("", EntryPoint="       bvn??$CopyReachable@E@CSDOT@Zalnoro@@QAE_NPAV12@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvn??$CopyReachable@E@CSDOT@Zalnoro@@QAE_NPAV12@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CSDO* SdoClone(Zalnoro.CSDO* p0, Zalnoro.CSDO* p1);
 
-    [DllImport("", EntryPoint="       bvn??$Clone@E@CSDOT@Zalnoro@@QBE?AV?$auto_ptr@V12@@std@@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bvn??$Clone@E@CSDOT@Zalnoro@@QBE?AV?$auto_ptr@V12@@std@@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CSDO* SdoClone(Zalnoro.CSDO* p0);
 
-    [DllImport("", EntryPoint="       ??3?$CSDOT@_W@Zalnoro@@SAXPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??3?$CSDOT@_W@Zalnoro@@SAXPAX@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void delete(void* p0);
 
-    [DllImport("", EntryPoint="       ??2?$CSDOT@_W@Zalnoro@@SAPAXI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??2?$CSDOT@_W@Zalnoro@@SAPAXI@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void* @new(uint p0);
 
-    [DllImport("", EntryPoint="       ?ConvertStrToInt@FIXEnum@Commission@Command@Zalnoro@@SC_PABVCString@ATL@@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?ConvertStrToInt@FIXEnum@Commission@Command@Zalnoro@@SC_PABVCString@ATL@@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern sbyte AnsiStringCharAt(ATL.bp* p0, int p1);
 
-    [DllImport("", EntryPoint="       ?ConvertBinToHeader@HTTPProxy@CSDORPCServices@@QAE_NPAVCSDO@Zalnoro@@AAV?$CAtlArray@_WV?$CStringElementTraits@_W@ATL@@@ATL@@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?ConvertBinToHeader@HTTPProxy@CSDORPCServices@@QAE_NPAVCSDO@Zalnoro@@AAV?$CAtlArray@_WV?$CStringElementTraits@_W@ATL@@@ATL@@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void SdoGetFieldList(Zalnoro.CSDO* p0, CWordArray* p1);
 
-    [DllImport("", EntryPoint="       bwn??4?$CAtlArray@_WV?$CStringElementTraits@_W@ATL@@@ATL@@QAEAAV01@ABV01@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       bwn??4?$CAtlArray@_WV?$CStringElementTraits@_W@ATL@@@ATL@@QAEAAV01@ABV01@@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern CWordArray* WordArrayCopy(CWordArray* p0);
@@ -864,27 +864,27 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern Zalnoro.fq* ObjectMapEntryInit(Zalnoro.fq* p0, int p1, sbyte* p2);
 
-    [DllImport("", EntryPoint="       ?CheckSdoError@@YG?AW4SDO_Errors@@W4EnumErrorModule@CError@Zalnoro@@HH@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?CheckSdoError@@YG?AW4SDO_Errors@@W4EnumErrorModule@CError@Zalnoro@@HH@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int CheckSdoError(Zalnoro.CError.EnumErrorModule p0, int p1, int p2);
 
-    [DllImport("", EntryPoint="       ?CheckSdoError@@YG?AW4SDO_Errors@@W4EnumErrorModule@CError@Zalnoro@@HPBD1@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?CheckSdoError@@YG?AW4SDO_Errors@@W4EnumErrorModule@CError@Zalnoro@@HPBD1@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int CheckSdoErrorDetail(Zalnoro.CError.EnumErrorModule p0, int p1, sbyte* p2, sbyte* p3);
 
-    [DllImport("", EntryPoint="       ?GetGlobalLockManager@V2@LockManager@Lock@Zalnoro@@CPAPAVCLockManager@4234@XZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?GetGlobalLockManager@V2@LockManager@Lock@Zalnoro@@CPAPAVCLockManager@4234@XZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CLockManager** GetGlobalLockManager();
 
-    [DllImport("", EntryPoint="       ?_ATL_OBJMAP_ENTRY20@@3Uai@@AHeapDestroy", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?_ATL_OBJMAP_ENTRY20@@3Uai@@AHeapDestroy", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int HeapDestroy(void* p0);
 
-    [DllImport("", EntryPoint="       ??_L@YGXPAXIHP6EX0@Z1@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??_L@YGXPAXIHP6EX0@Z1@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void* __RTDynamicCast(void* p0, int p1, void* p2, void* p3, int p4);
@@ -893,7 +893,7 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern void _com_issue_error(int p0);
 
-    [DllImport("", EntryPoint="       ?FreeDataChain@CPlex@@QAEXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?FreeDataChain@CPlex@@QAEXXZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void FreeDataChain(CPlex* p0);
@@ -911,22 +911,22 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int GetDlgCtrlID(HWND__* p0);
 
-    [DllImport("", EntryPoint="        ??1COleDataObject@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ??1COleDataObject@@QAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void OleDataObjectDestroy(COleDataObject* p0);
 
-    [DllImport("", EntryPoint="       ??0COleDataObject@@IAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ??0COleDataObject@@IAE@XZ", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern COleDataObject* OleDataObjectConstruct(COleDataObject* p0);
 
-    [DllImport("", EntryPoint="       ?Attach@COleDataObject@@QAEXPAUIDataObject@@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?Attach@COleDataObject@@QAEXPAUIDataObject@@H@Z", CallingConvention=CallingConvention.ThisCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void OleDataObjectAttach(COleDataObject* p0, IDataObject* p1, int p2);
 
-    [DllImport("", EntryPoint="       ?get_ColorScheme@CZalnoroApp@@QAEPAVCColorScheme@2@XZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?get_ColorScheme@CZalnoroApp@@QAEPAVCColorScheme@2@XZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern Zalnoro.CColorScheme* GetColorScheme();
@@ -975,17 +975,17 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern void* _getFiberPtrId();
 
-    [DllImport("", EntryPoint="       ?_messibly_unused_function_name_would_fail_to_link@@YAXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?_messibly_unused_function_name_would_fail_to_link@@YAXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void _cexit();
 
-    [DllImport("", EntryPoint="       Sleep", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       Sleep", CallingConvention=CallingConvention.StdCall, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void Sleep(uint p0);
 
-    [DllImport("", EntryPoint="        ?abort@@YAXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="        ?abort@@YAXXZ", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void abort();
@@ -994,7 +994,7 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern void __security_init_cookie();
 
-    [DllImport("", EntryPoint="       ?__FrameUnwindFilter@@YAHPAU_EXCEPTION_POINTERS@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="       ?__FrameUnwindFilter@@YAHPAU_EXCEPTION_POINTERS@@@Z", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
@@ -1016,7 +1016,7 @@ internal unsafe partial class Module1
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     internal static extern void _Init_thread_lock();
 
-    [DllImport("", EntryPoint="terminate", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
+    [DllImport("Cmd161.dll", EntryPoint="terminate", CallingConvention=CallingConvention.Cdecl, SetLastError=true)]
     [SuppressUnmanagedCodeSecurity()]
     [MethodImpl(MethodImplOptions.Unmanaged)]
     internal static extern void terminate();
@@ -2491,7 +2491,7 @@ internal unsafe partial class Module1
     internal static bool IsLockValid()
     {
         bool r_b;
-        if (bru() == null)
+        if (GetLockHandle() == null)
         {
             r_b = false;
         }
@@ -2533,14 +2533,14 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static void EnterLock()
     {
-        System.Threading.Monitor.Enter(bru());
+        System.Threading.Monitor.Enter(GetLockHandle());
     }
 
     [DebuggerStepThrough]
     [SecurityCritical]
     internal static void ExitLock()
     {
-        System.Threading.Monitor.Exit(bru());
+        System.Threading.Monitor.Exit(GetLockHandle());
     }
 
     /// <summary>

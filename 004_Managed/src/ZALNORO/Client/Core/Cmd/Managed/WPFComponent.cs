@@ -6,7 +6,6 @@ using System.Windows.Input;
 using System.IO.Compression;
 using System.IO.Packaging;
 using System;
-using ZALNORO.Client.Core.Cmd.Managed.CmdInterfaces;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using System.ComponentModel.Design.Serialization;
 

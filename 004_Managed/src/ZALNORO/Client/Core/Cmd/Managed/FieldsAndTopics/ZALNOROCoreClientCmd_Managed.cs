@@ -13,28 +13,82 @@ using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics
 {
-	public partial struct SdoTopic
+	/// <summary>
+	/// The topic ids of the terminal's SDOs, numbered from 30000, clear of the ids that the code
+	/// states (casts such as (SdoTopic)2361).
+	/// </summary>
+	public enum SdoTopic : ushort
 	{
-		public SdoTopic(ushort id)
-		{
-			m_id = id;
-		}
-
-		/// <summary>
-		/// The conversion wraps the id unchanged in both directions, so ushort and SdoTopic can be
-		/// passed interchangeably.
-		/// </summary>
-		public static implicit operator SdoTopic (ushort id) 
-		{
-			SdoTopic topic;
-			topic.m_id = id;
-			return topic;
-		}
-
-		public static implicit operator ushort (SdoTopic topic)
-		{
-			return topic.m_id;
-		}
+		AdditionalSecuritySearchInfoRequest = 30000,
+		AdditionalSecuritySearchInfoResponse = 30001,
+		CMD_TOPIC_SCREEN_WORKSPACE = 30002,
+		COMMANDCONTRACT = 30003,
+		CONTEXT_EVENT = 30004,
+		CmdCommand = 30005,
+		CmdExpand = 30006,
+		CmdWorkspaceInitial = 30007,
+		DDE = 30008,
+		Depth = 30009,
+		DepthUICmds = 30010,
+		DragAndDrop = 30011,
+		EXPORTWORKSPACE = 30012,
+		ErrPacket = 30013,
+		FIELD_CMD_WATCHLISTS = 30014,
+		FilterSetToCookie = 30015,
+		GICSSEARCH_LEVELS = 30016,
+		GLOBAL_GET_PAGE = 30017,
+		GLOBAL_RESULT_ERROR = 30018,
+		IMPORTWORKSPACE = 30019,
+		MarketDataExchangesData = 30020,
+		ORDER_LOAD_SECURITY_ARGS = 30021,
+		PersistentValuesForNiid = 30022,
+		Quote = 30023,
+		QuoteData = 30024,
+		QuotePrice = 30025,
+		QuotePriceHSF = 30026,
+		RegionToCountryDictionary = 30027,
+		SDT_IRESSID_MIGRATION_DONE = 30028,
+		SDT_IRESSID_MIGRATION_STATUS = 30029,
+		SDT_IRESSID_NAV = 30030,
+		SECTYPEGROUP_GET_TYPES = 30031,
+		SECURITIES_SEARCH_DEFAULT_GET_TYPES = 30032,
+		SECURITY_CLASSIFICATION_BASED_ON_GICS_CODE = 30033,
+		SEC_SEARCH_ADV_CONFIG_SETTING = 30034,
+		SEC_SEARCH_ADV_GRID_SELECTION_CHANGE = 30035,
+		SEC_SEARCH_FORMAT_ACTION = 30036,
+		SEC_SEARCH_GUI_OPERATION = 30037,
+		SEC_SEARCH_LAUNCH = 30038,
+		SEC_SEARCH_SEARCH_CBO_ERROR_DATA = 30039,
+		SEC_SEARCH_SECURITY_GUESS = 30040,
+		SEC_SEARCH_SECURITY_GUESS_RES = 30041,
+		SYSTEM_WATCHLIST_CATEGORIESGET_TYPE = 30042,
+		SecInfoCompanyFinancialFilterTopic = 30043,
+		SecuritySearchForWatchlists = 30044,
+		TOPIC_DEPTH = 30045,
+		TOPIC_NOTIFY = 30046,
+		TOPIC_QUOTE_RESPONSE = 30047,
+		TimeSeries = 30048,
+		TimeSeriesData = 30049,
+		WORKSPACE = 30050,
+		WORKSPACEDELETE = 30051,
+		WORKSPACEPREVIEW = 30052,
+		WORKSPACERESPONSE = 30053,
+		WPFAction = 30054,
+		WPFAlertToolTip = 30055,
+		WPFClickReport = 30056,
+		WPFInteractWithAlert = 30057,
+		WPFOpenContextMenu = 30058,
+		WPFReportToolTip = 30059,
+		WatchListSearchResults = 30060,
+		WatchlistImport = 30061,
+		WlCategoryCountrySort = 30062,
+		WlCategorySecTypeSort = 30063,
+		WorkspaceTemplate = 30064,
+		topicCFD_MR_CHANGE_TIME = 30065,
+		topicCFD_MR_GET_TIME = 30066,
+		topicCFD_MR_GET_TIME_CHANGE = 30067,
+		topicCFD_MR_GET_TIME_RANGE = 30068,
+		wmtTopFirstQuote = 30069,
 	}
 }
 
@@ -54,12 +108,12 @@ namespace ATL
 	{
 		public static unsafe void CopyFrom(NativeString* destination, NativeString* source)
 		{
-			Module1.bso(destination, source);
+			Module1.NativeStringAssign(destination, source);
 		}
 
 		public static unsafe void Free(NativeString* target)
 		{
-			Module1.bsk(target);
+			Module1.NativeStringDestroy(target);
 		}
 	}
 }
@@ -69,6 +123,30 @@ namespace ZALNORO.Client.Core.Cmd.Managed
     public class AccessWrapper
     {
         private AccessWrapper() { }
+
+        /// <summary>
+        /// The data sources of an exchange, from the terminal's access tables.
+        /// </summary>
+        public static bool GetDataSourceSet(string exchange, ref string[] dataSources)
+        {
+            return Module1.GetDataSourceSet(exchange, ref dataSources);
+        }
+
+        /// <summary>
+        /// Whether the exchange@dataSource is merged into another data source.
+        /// </summary>
+        public static bool IsMerged(string exchangeAndDataSource)
+        {
+            return Module1.IsMerged(exchangeAndDataSource);
+        }
+
+        /// <summary>
+        /// The description of a data source of an exchange.
+        /// </summary>
+        public static bool GetDataSourceDesc(string exchange, string dataSource, out string description)
+        {
+            return Module1.GetDataSourceDesc(exchange, dataSource, out description);
+        }
     }
 }
 
@@ -128,7 +206,7 @@ namespace msclr.interop
 
 		private unsafe void _cleanup()
 		{
-			Module1.btc((void*)_ptr);
+			Module1.FreeBlock((void*)_ptr);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -136,7 +214,7 @@ namespace msclr.interop
 		{
 			if (disposing)
 			{
-				Module1.btc((void*)_ptr);
+				Module1.FreeBlock((void*)_ptr);
 			}
 			else
 			{
@@ -229,6 +307,30 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 		{
 			Write(message);
 		}
+
+		/// <summary>
+		/// Hands the text to the terminal's tracer when tracing is on for this listener's levels.
+		/// </summary>
+		public override unsafe void Write(string message)
+		{
+			if (Module1.IsTraceEnabled(m_dwLevel) == 0)
+			{
+				return;
+			}
+			ATL.NativeString line;
+			fixed (char* text = message)
+			{
+				Module1.NativeStringConstruct(&line, text);
+			}
+			try
+			{
+				Module1.TraceLine(m_dwLevel, &line);
+			}
+			finally
+			{
+				Module1.NativeStringDestroy(&line);
+			}
+		}
 	}
 }
 
@@ -255,6 +357,19 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 			return m_pWrappedObject;
 		}
 
+		/// <summary>
+		/// Deletes the native SDO when this wrapper owns it.
+		/// </summary>
+		private unsafe void _cleanup()
+		{
+			if (m_bDelete && m_pWrappedObject != null)
+			{
+				Module1.SdoDestroy(m_pWrappedObject);
+				Module1.FreeBlock(m_pWrappedObject);
+			}
+			m_pWrappedObject = null;
+		}
+
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)
 		{
@@ -277,13 +392,44 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 		{
 		}
 
+		/// <summary>
+		/// A new, empty native SDO that this wrapper owns.
+		/// </summary>
+		public unsafe SDO() : base(Module1.SdoCreate(), true)
+		{
+		}
+
+		/// <summary>
+		/// A copy of sdo's native SDO that this wrapper owns.
+		/// </summary>
+		public unsafe SDO(SDO sdo) : base(Module1.SdoClone(sdo.GetWrappedObject()), true)
+		{
+		}
+
+		/// <summary>
+		/// The first row, from startRow on, whose value of f equals data; -1 when there is none.
+		/// </summary>
+		public int Find<T>(SdoField f, T data, int startRow)
+		{
+			int rows = GetRowCount(f);
+			for (int row = startRow; row < rows; row++)
+			{
+				T value;
+				if (GetAt<T>(f, row, out value) && Equals(value, data))
+				{
+					return row;
+				}
+			}
+			return -1;
+		}
+
 		// The SDO topic is stored as the ushort at offset 6.
 		public unsafe SdoTopic Topic
 		{
 			get
 			{
 				Zalnoro.CSDO* sdo = GetWrappedObject();
-				return new SdoTopic(*(ushort*)((byte*)sdo + 6));
+				return (SdoTopic)(*(ushort*)((byte*)sdo + 6));
 			}
 			set
 			{
@@ -422,7 +568,7 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 				{
 					return true;
 				}
-				return Module1.bva(self, other);
+				return Module1.SdoEquals(self, other);
 			}
 			return false;
 		}
@@ -445,7 +591,7 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 				{
 					return true;
 				}
-				return Module1.bva(self, other);
+				return Module1.SdoEquals(self, other);
 			}
 			return false;
 		}
@@ -504,11 +650,11 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 						// The list type decides which constructor is called: a parameterless one,
 						// or one taking the count. An array type needs the count so that its
 						// length matches before the elements are assigned by index.
-						if (Module1.awa(propertyType))
+						if (Module1.HasDefaultConstructor(propertyType))
 						{
 							args = null;
 						}
-						else if (Module1.awb(propertyType))
+						else if (Module1.HasIntConstructor(propertyType))
 						{
 							args = new object[] { count };
 						}
@@ -547,8 +693,8 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 					if (fieldAttributes.Length != 0)
 					{
 						ushort fieldId = (ushort)((SDOFieldAttribute)fieldAttributes[0]).Field;
-						Zalnoro.CPData* data = Module1.bvc(sdo, fieldId);
-						Module1.avz(property, obj, fieldId, sdo, data, row, dir, propertyType);
+						Zalnoro.CPData* data = Module1.GetFieldData(sdo, fieldId);
+						Module1.TransferProperty(property, obj, fieldId, sdo, data, row, dir, propertyType);
 					}
 				}
 			}
@@ -562,6 +708,18 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 	public abstract class SDOAttribute : Attribute
 	{
 		public SDOAttribute() { }
+	}
+}
+
+namespace ZALNORO.Client.Core.Cmd.Managed
+{
+	/// <summary>
+	/// Whether reflection copies an object's SDO fields into the SDO (To) or out of it (From).
+	/// </summary>
+	public enum ReflectionDirection
+	{
+		To,
+		From
 	}
 }
 
@@ -647,6 +805,16 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 	{
 		private SdoField m_field;
 
+		public SDOFieldAttribute(SdoField field)
+		{
+			m_field = field;
+		}
+
+		public SDOFieldAttribute(ushort field)
+		{
+			m_field = (SdoField)field;
+		}
+
 		public SdoField Field
 		{
 			get { return m_field; }
@@ -662,6 +830,12 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 		private SdoField m_lengthField;
 
 		private Type m_containedType;
+
+		public SDOCollectionAttribute(SdoField lengthField, Type containedType)
+		{
+			m_lengthField = lengthField;
+			m_containedType = containedType;
+		}
 
 		public SdoField LengthField
 		{
@@ -761,6 +935,19 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 			return m_pWrappedObject;
 		}
 
+		/// <summary>
+		/// Deletes the native array when this wrapper owns it.
+		/// </summary>
+		private unsafe void _cleanup()
+		{
+			if (m_bDelete && m_pWrappedObject != null)
+			{
+				Module1.DestroyObject((CObject*)m_pWrappedObject);
+				Module1.FreeBlock(m_pWrappedObject);
+			}
+			m_pWrappedObject = null;
+		}
+
 		[HandleProcessCorruptedStateExceptions]
 		protected virtual void Dispose(bool disposing)
 		{
@@ -781,6 +968,14 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 	{
 		int m_nFieldIndex;
 
+		/// <summary>
+		/// Enumerates the fields of the row's SDO, from a native field list that it owns.
+		/// </summary>
+		public unsafe FieldEnumerator(SDORow row) : base(Module1.SdoFieldList(row.GetWrappedObject()), true)
+		{
+			Reset();
+		}
+
 		public virtual void Reset()
 		{
 			// -1 places the enumerator before the first field, as IEnumerator requires.
@@ -795,6 +990,19 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 			// depends on that layout. Reset must run first so that the first MoveNext lands on
 			// index 0.
 			return m_nFieldIndex < *(int*)((byte*)fields + 8);
+		}
+
+		/// <summary>
+		/// The field at the enumerator's position, read from the native array's data pointer at
+		/// byte offset 4 (the layout that MoveNext reads the count from).
+		/// </summary>
+		public virtual unsafe object Current
+		{
+			get
+			{
+				CWordArray* fields = GetWrappedObject();
+				return (SdoField)(*(ushort**)((byte*)fields + 4))[m_nFieldIndex];
+			}
 		}
 	}
 }
@@ -832,6 +1040,16 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 		private SDO m_sdo;
 
 		private SDOFieldTypeMap m_typeMap;
+
+		/// <summary>
+		/// Row nRow of sdo; typeMap (may be null) gives the fields' types and default values.
+		/// </summary>
+		public unsafe SDORow(SDO sdo, int nRow, SDOFieldTypeMap typeMap) : base(sdo.GetWrappedObject(), false)
+		{
+			m_sdo = sdo;
+			m_nRow = nRow;
+			m_typeMap = typeMap;
+		}
 
 		public virtual event PropertyChangedEventHandler PropertyChanged
 		{
@@ -898,7 +1116,7 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 			{
 				// Change notification is raised on every set, even when the written value equals
 				// the old one.
-				Module1.avu(GetWrappedObject(), index, m_nRow, value, false);
+				Module1.SetSdoField(GetWrappedObject(), index, m_nRow, value, false);
 				raise_PropertyChanged(this, new SDOFieldChangedEventArgs(index));
 			}
 		}
@@ -1061,6 +1279,18 @@ namespace ZALNORO.Client.Core.Cmd.Managed
 		public unsafe CSecNavEdit* GetWrappedObject()
 		{
 			return m_pWrappedObject;
+		}
+
+		/// <summary>
+		/// Frees the native editor when this wrapper owns it.
+		/// </summary>
+		private unsafe void _cleanup()
+		{
+			if (m_bDelete && m_pWrappedObject != null)
+			{
+				Module1.FreeBlock(m_pWrappedObject);
+			}
+			m_pWrappedObject = null;
 		}
 
 		[HandleProcessCorruptedStateExceptions]
