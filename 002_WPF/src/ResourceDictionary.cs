@@ -38,3 +38,14 @@ namespace WPF
         }
     }
 }
+
+namespace WPF
+{
+    /// <summary>
+    /// A dictionary of resources that only the designer needs; WPF.ResourceDictionary does not
+    /// merge it at run time.
+    /// </summary>
+    public class DesignerResource : System.Windows.ResourceDictionary
+    {
+    }
+}

@@ -45,4 +45,75 @@ namespace WPF.Common
 			_executeMethod();
 		}
 	}
+
+	/// <summary>
+	/// ICommand over an action that takes the command parameter as a T.
+	/// </summary>
+	public class DelegateCommand<T> : ICommand
+	{
+		private readonly Action<T> _executeMethod;
+		private readonly Func<T, bool> _canExecute;
+
+		/// <summary>
+		/// A null canExecute makes the command always executable.
+		/// </summary>
+		public DelegateCommand(Action<T> executeMethod, Func<T, bool> canExecute = null)
+		{
+			if (executeMethod == null)
+				throw new ArgumentNullException("execute");
+			_executeMethod = executeMethod;
+			_canExecute = canExecute;
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return _canExecute == null || _canExecute((T)parameter);
+		}
+		public event EventHandler CanExecuteChanged;
+
+		public void RaiseCanExecuteChanged()
+		{
+			if (CanExecuteChanged != null)
+				CanExecuteChanged (this, EventArgs.Empty);
+		}
+
+		public void Execute(object parameter)
+		{
+			_executeMethod((T)parameter);
+		}
+	}
+
+	/// <summary>
+	/// ICommand over an action that takes the command parameter; CanExecute is re-queried with
+	/// WPF's requery of commands.
+	/// </summary>
+	public class RelayCommand : ICommand
+	{
+		private readonly Action<object> _execute;
+		private readonly Predicate<object> _canExecute;
+
+		public RelayCommand(Action<object> execute, Predicate<object> canExecute = null)
+		{
+			if (execute == null)
+				throw new ArgumentNullException("execute");
+			_execute = execute;
+			_canExecute = canExecute;
+		}
+
+		public bool CanExecute(object parameter)
+		{
+			return _canExecute == null || _canExecute(parameter);
+		}
+
+		public event EventHandler CanExecuteChanged
+		{
+			add { CommandManager.RequerySuggested += value; }
+			remove { CommandManager.RequerySuggested -= value; }
+		}
+
+		public void Execute(object parameter)
+		{
+			_execute(parameter);
+		}
+	}
 }

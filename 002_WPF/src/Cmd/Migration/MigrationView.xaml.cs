@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using ZALNORO.Client.Core.Cmd.Managed;
 using WPF.Common;
+using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.Cmd.Migration
 {

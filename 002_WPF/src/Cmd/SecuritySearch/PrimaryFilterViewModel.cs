@@ -62,7 +62,7 @@ namespace WPF.Cmd.SecuritySearch
 		/// Returns -1 when no host has subscribed to RequestDataSdo; otherwise returns the value
 		/// the host's handler returns.
 		/// </summary>
-		protected int RequestData(SDO sdo, bool bVirtual)
+		protected int RequestData(SDO sdo, bool bVirtual = false)
 		{
 			if (RequestDataSdo != null)
 				return RequestDataSdo(sdo, bVirtual);

@@ -1,7 +1,5 @@
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.Client.Core.Cmd.Managed.Utils;
-using ZALNORO.Client.Utility.Common;
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;

@@ -1,6 +1,5 @@
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.Client.Core.Cmd.ManagedDialogs;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -2,6 +2,7 @@ using System;
 using ZALNORO.Client.Core.Cmd.Managed;
 using WPF.Common;
 using WPF.Controls;
+using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.Cmd.Watchlist
 {

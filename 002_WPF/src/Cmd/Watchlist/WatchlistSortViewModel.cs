@@ -1,5 +1,6 @@
 using ZALNORO.Client.Core.Cmd.Managed;
 using WPF.Common;
+using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.Cmd.Watchlist
 {
@@ -45,15 +46,15 @@ namespace WPF.Cmd.Watchlist
             if (sdo == null)
                 return false;
             int liveSortState = 0;
-            if (sdo.GetAt(FieldsAndTopics.Fields.WL_LIVE_SORT_STATE, 0, out liveSortState))
+            if (sdo.GetAt(FieldsAndTopics.SdoField.WL_LIVE_SORT_STATE, 0, out liveSortState))
                 LiveSortState = (LiveSortStates)liveSortState;
 
             string tooltip;
-            if (sdo.GetAt(FieldsAndTopics.Fields.WL_SORTBUTTON_TOOLTIP, 0, out tooltip))
+            if (sdo.GetAt(FieldsAndTopics.SdoField.WL_SORTBUTTON_TOOLTIP, 0, out tooltip))
                 Tooltip = tooltip;
 
             bool hideTooltip = false;
-            if (sdo.GetAt(FieldsAndTopics.Fields.WL_SORTBUTTON_CUSTOM_HIDE, 0, out hideTooltip))
+            if (sdo.GetAt(FieldsAndTopics.SdoField.WL_SORTBUTTON_CUSTOM_HIDE, 0, out hideTooltip))
                 HideTooltip = hideTooltip;
             
             return true;

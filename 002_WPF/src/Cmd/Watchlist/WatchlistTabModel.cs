@@ -5,11 +5,8 @@ using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using WPF.Common;
 using System.Collections.ObjectModel;
-using WPF.Cmd.ClientCore;
 using System.Collections.Specialized;
 using System.IO;
-using WPF.Common.GuiSdoMappingEngine.Managed;
-using WPF.Cmd.GuiSdoMappingEngine.Managed;
 
 namespace WPF.Cmd.Watchlist
 {
@@ -232,10 +229,10 @@ namespace WPF.Cmd.Watchlist
 
         public void Load(SDO data)
         {
-            const SdoField sdoTabCodeIndex = (SdoField)Sdo.Watchlist.varWLTabCode; 
-            const SdoField sdoTabTextIndex = (SdoField)Sdo.Watchlist.wlTabText;    
-            const SdoField sdoTabSortFieldIndex = (SdoField)Sdo.Watchlist.SdoWatchlistZTabSortField;
-            const SdoField sdoTabSortOrderIndex = (SdoField)Sdo.Watchlist.SdoWatchlistZTabSortOrder;
+            const SdoField sdoTabCodeIndex = SdoField.varWLTabCode; 
+            const SdoField sdoTabTextIndex = SdoField.wlTabText;    
+            const SdoField sdoTabSortFieldIndex = SdoField.SdoWatchlistZTabSortField;
+            const SdoField sdoTabSortOrderIndex = SdoField.SdoWatchlistZTabSortOrder;
 
             int rowCount = data.GetRowCount(sdoTabCodeIndex);
             // An empty message leaves the existing tabs untouched; any rows replace them all, and
@@ -290,7 +287,7 @@ namespace WPF.Cmd.Watchlist
             int tabIndex = 0;
             // If the message reports a current selection but no tab is selected, a blank tab is
             // appended and selected so that the saved index is never -1 in that case.
-            if(SdoHelper.Query<bool>(data, (SdoField)Sdo.Watchlist.varWLCurSelExists, 0, true) && curSel == -1)
+            if(SdoHelper.Query<bool>(data, SdoField.varWLCurSelExists, 0, true) && curSel == -1)
             {
                 WatchlistTabModel tab = new WatchlistTabModel();
                 Add(tab);
@@ -308,21 +305,21 @@ namespace WPF.Cmd.Watchlist
                 {
                     s = "";
                 }
-                data.SetAtGrow((SdoField)Sdo.Watchlist.varWLTabCode, tabIndex, s);
+                data.SetAtGrow(SdoField.varWLTabCode, tabIndex, s);
                 // Description is null when blank, so no text is written for that row and the text
                 // column can end up with fewer rows than the code column.
                 if (!string.IsNullOrEmpty(t.Description))
                 {
-                    data.SetAtGrow((SdoField)Sdo.Watchlist.wlTabText, tabIndex, t.Description);
+                    data.SetAtGrow(SdoField.wlTabText, tabIndex, t.Description);
                 }
-                data.SetAtGrow((SdoField)Sdo.Watchlist.SdoWatchlistZTabSortField, tabIndex, t.SortField);
-                data.SetAtGrow((SdoField)Sdo.Watchlist.SdoWatchlistZTabSortOrder, tabIndex, t.SortOrder);
+                data.SetAtGrow(SdoField.SdoWatchlistZTabSortField, tabIndex, t.SortField);
+                data.SetAtGrow(SdoField.SdoWatchlistZTabSortOrder, tabIndex, t.SortOrder);
                 tabIndex++;
             }
 
             // Saved after the rows, as an index into the rows just written; it is -1 when nothing
             // is selected and the message reports no current selection.
-            data.SetAtGrow((SdoField)Sdo.Watchlist.varWLCurSel, 0, curSel);
+            data.SetAtGrow(SdoField.varWLCurSel, 0, curSel);
         }
 
         public void GetSelectedItem(SDO data)
@@ -334,15 +331,15 @@ namespace WPF.Cmd.Watchlist
                 // so the receiver can reopen the file.
                 if(!string.IsNullOrEmpty(selectedTab.Path))
                 {
-                    data.SetAtGrow((SdoField)Sdo.Watchlist.varWLTabCode, 0, selectedTab.Path);
+                    data.SetAtGrow(SdoField.varWLTabCode, 0, selectedTab.Path);
                 }
                 else if (!string.IsNullOrEmpty(selectedTab.Code))
                 {
-                    data.SetAtGrow((SdoField)Sdo.Watchlist.varWLTabCode, 0, selectedTab.Code);
+                    data.SetAtGrow(SdoField.varWLTabCode, 0, selectedTab.Code);
                 }
                 if (!string.IsNullOrEmpty(selectedTab.Description))
                 {
-                    data.SetAtGrow((SdoField)Sdo.Watchlist.wlTabText, 0, selectedTab.Description);
+                    data.SetAtGrow(SdoField.wlTabText, 0, selectedTab.Description);
                 }
             }
         }

@@ -2,8 +2,6 @@ using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using System.Windows;
 using WPF.Common;
-using WPF.Common.Control;
-using WPF.Common.Controls;
 
 namespace WPF.Cmd.Workspace
 {

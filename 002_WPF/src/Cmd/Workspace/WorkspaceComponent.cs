@@ -1,6 +1,5 @@
 using ZALNORO.Client.Core.Cmd.Managed;
 using WPF.Common;
-using WPF.Common.Controls;
 
 namespace WPF.Cmd.Workspace
 {

@@ -1,6 +1,5 @@
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.FieldsAndTopics;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -16,7 +15,7 @@ namespace WPF.Cmd.Workspace
     /// View model for the saved-layout list: adds cancel, import, export, rename/describe and a
     /// pop-up message on top of the open/delete/preview behaviour in the base class.
     /// </summary>
-    internal class WorkspaceViewModel : WorkspaceViewModelBase
+    public partial class WorkspaceViewModel : WorkspaceViewModelBase
     {
         public WorkspaceViewModel():base()
         {
@@ -26,6 +25,9 @@ namespace WPF.Cmd.Workspace
             SaveMetadataCommand = new DelegateCommand(SaveWorkspaceMetaData);
             SelectionChangedCommand = new DelegateCommand(WorkspaceListSelectionChanged);
             CloseMessageBoxCommand = new DelegateCommand(OnMessageBoxCloseClicked);
+            this.SaveWorkspaceMetaDataCommand = new DelegateCommand(SaveMetaData, SaveMetaDataCanUpdateState);
+            this.AddWorkspaceCommand = new DelegateCommand(AddWorkspace, null);
+            this.AuthoriseWorkspaceCommand = new DelegateCommand(AuthoriseWorkspace, null);
         }
 
         /// <summary>
@@ -38,26 +40,26 @@ namespace WPF.Cmd.Workspace
         {
             switch (sdo.Topic)
             {
-                case (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACERESPONSE:
-                    SdoHelper.ReflectObservableCollectionFromSdoField(mWorkspaces, sdo, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME,
+                case (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACERESPONSE:
+                    SdoHelper.ReflectObservableCollectionFromSdoField(mWorkspaces, sdo, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME,
                         (data, row) =>
                         {
                             // Rows flagged WORKSPACEHIDDEN are left out of the visible list.
-                            return !SdoHelper.Query<bool>(data, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACEHIDDEN, row);
+                            return !SdoHelper.Query<bool>(data, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACEHIDDEN, row);
                         });
 
-                    workingDir = SdoHelper.Query<string>(sdo, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACE_PATH, 0, "");
+                    workingDir = SdoHelper.Query<string>(sdo, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACE_PATH, 0, "");
                     RaisePropertyChanged(nameof(Workspaces));
                     break;
 
-                case (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACEPREVIEW:
+                case (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACEPREVIEW:
                     LoadPreviewHandler(sdo);
                     break;
 
-                case (SdoTopic)ZALNORO.FieldsAndTopics.Topic.COMMANDCONTRACT:
+                case (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.COMMANDCONTRACT:
                     // Answers the contract query in place on the same SDO; GetEditingMode must
                     // have a subscriber by this point or the invoke throws.
-                    sdo.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.COMMANDCONTRACTDOCANEDIT, 0, GetEditingMode());
+                    sdo.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.COMMANDCONTRACTDOCANEDIT, 0, GetEditingMode());
                     break;
             }
 
@@ -134,9 +136,9 @@ namespace WPF.Cmd.Workspace
         {
             var sdoCmd = new SDO();
             var sdoResp = new SDO();
-            sdoCmd.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACE;
+            sdoCmd.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACE;
             // WORKSPACECLOSEONLY asks the host to close without opening a layout.
-            sdoCmd.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACECLOSEONLY, 0, true);
+            sdoCmd.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACECLOSEONLY, 0, true);
             SendCmdMessage(sdoCmd, sdoResp);
         }
 
@@ -158,7 +160,7 @@ namespace WPF.Cmd.Workspace
             }
             var sdoCmd = new SDO();
             var sdoResp = new SDO();
-            sdoCmd.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.IMPORTWORKSPACE;
+            sdoCmd.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.IMPORTWORKSPACE;
 
             foreach (var fileName in fileDialog.FileNames)
             {
@@ -174,7 +176,7 @@ namespace WPF.Cmd.Workspace
                     MessageBoxImage.Question) 
                     != MessageBoxResult.No)
                 {
-                    sdoCmd.Add((SdoField)ZALNORO.FieldsAndTopics.Field.PATHNAME, fileName);
+                    sdoCmd.Add((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.PATHNAME, fileName);
                 }
             }
             // Sent even when every file was skipped; the request then holds no paths.
@@ -184,7 +186,7 @@ namespace WPF.Cmd.Workspace
             // drive both the list update and the message.
             UpdateOrAddObservableWorkspace(sdoResp);
 
-            int rowCount = sdoResp.GetRowCount((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME);
+            int rowCount = sdoResp.GetRowCount((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME);
             if (rowCount > 0)
             {
 
@@ -193,11 +195,11 @@ namespace WPF.Cmd.Workspace
                 // is shown, e.g. 5 rows gives "Successfully imported (5) workspace files".
                 if (rowCount <= MAX_WORKSPACE_NAME_IN_MESSAGE)
                 {
-                    for (int i = 0; i < sdoResp.GetRowCount((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME); ++i)
+                    for (int i = 0; i < sdoResp.GetRowCount((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME); ++i)
                     {
                         if (i > 0)
                             msg += ", ";
-                        msg += "\"" + SdoHelper.Query<string>(sdoResp, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, i, "") + "\"";
+                        msg += "\"" + SdoHelper.Query<string>(sdoResp, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, i, "") + "\"";
                     }
                 }
                 else
@@ -228,10 +230,10 @@ namespace WPF.Cmd.Workspace
         /// </summary>
         private void UpdateOrAddObservableWorkspace(SDO sdoData)
         {
-            var rowCount = sdoData.GetRowCount((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME);
+            var rowCount = sdoData.GetRowCount((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME);
             for (int i = 0; i < rowCount; ++i)
             {
-                var workspaceName = SdoHelper.Query<string>(sdoData, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, i, "");
+                var workspaceName = SdoHelper.Query<string>(sdoData, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, i, "");
                 var existingWorkspace = mWorkspaces.FirstOrDefault(x => x.Name == workspaceName);
                 if (existingWorkspace != null)
                 {
@@ -257,26 +259,26 @@ namespace WPF.Cmd.Workspace
         {
             var sdoCmd = new SDO();
             var sdoResp = new SDO();
-            sdoCmd.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.EXPORTWORKSPACE;
+            sdoCmd.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.EXPORTWORKSPACE;
             foreach (var o in mWorkspaces.Where(o => o.IsSelected))
             {
-                sdoCmd.Add((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, o.Name);
+                sdoCmd.Add((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, o.Name);
             }
 
             SendCmdMessage(sdoCmd, sdoResp);
 
 			//WORKSPACENAME use for message only so no need to add new field (fyi )
-            int rowCount = sdoResp.GetRowCount((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME);
+            int rowCount = sdoResp.GetRowCount((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME);
             if (rowCount > 0)
             {
                 string msg = "Successfully exported  ";
                 if (rowCount <= MAX_WORKSPACE_NAME_IN_MESSAGE)
                 {
-                    for (int i = 0; i < sdoResp.GetRowCount((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME); ++i)
+                    for (int i = 0; i < sdoResp.GetRowCount((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME); ++i)
                     {
                         if (i > 0)
                             msg += ", ";
-                        msg += "\"" + SdoHelper.Query<string>(sdoResp, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, i, "") + "\"";
+                        msg += "\"" + SdoHelper.Query<string>(sdoResp, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, i, "") + "\"";
                     }
                 }
                 else
@@ -364,17 +366,17 @@ namespace WPF.Cmd.Workspace
             var request = new SDO();
             var response = new SDO();
 
-            request.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACE;
+            request.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACE;
             request.SetAtGrow((SdoField)2243, 0, 1);
-            request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, 0, newWorkspace.Name);
+            request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, 0, newWorkspace.Name);
             // The previous name goes out in OLDDESCRIPTION so the host can find the layout being
             // renamed.
-            request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.OLDDESCRIPTION, 0, name);
-            request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.EDITINGLASTTIMESTAMP, 0, dateCreated);
+            request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.OLDDESCRIPTION, 0, name);
+            request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.EDITINGLASTTIMESTAMP, 0, dateCreated);
             // DESCRIPTION is only sent when one exists; a cleared description sends no field.
             if (newWorkspace.Description != null)
             {
-                request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.DESCRIPTION, 0, newWorkspace.Description);
+                request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.DESCRIPTION, 0, newWorkspace.Description);
             }
 
             SendCmdMessage(request, response);
@@ -406,7 +408,7 @@ namespace WPF.Cmd.Workspace
     /// Shared list behaviour: selection, open, delete and preview requests, all sent through the
     /// CmdMessage event.
     /// </summary>
-    internal class WorkspaceViewModelBase : ViewModelBase, ICmdMessage
+    public class WorkspaceViewModelBase : ViewModelBase, ICmdMessage
     {
         public WorkspaceViewModelBase():base()
         {
@@ -418,6 +420,32 @@ namespace WPF.Cmd.Workspace
         protected void SendCmdMessage(SDO request, SDO response)
         {
             CmdMessage?.Invoke(request, response);
+        }
+
+        /// <summary>
+        /// The host's synchronisation call: the workspace data, as ProcessData takes it.
+        /// </summary>
+        public virtual bool WorkspaceInit(SDO sdo, int? nRequestID = null)
+        {
+            return ProcessData(sdo, nRequestID);
+        }
+
+        private readonly Dictionary<string, Dictionary<string, string>> mActionButtonValues = new Dictionary<string, Dictionary<string, string>>();
+
+        /// <summary>
+        /// Records the values (by name) that an action button's state depends on.
+        /// </summary>
+        protected void UpdateActionButtonState(string button, Dictionary<string, string> values)
+        {
+            mActionButtonValues[button] = values;
+        }
+
+        /// <summary>
+        /// An update can be sent when every value that the action buttons depend on is filled in.
+        /// </summary>
+        protected bool CanUpdateState()
+        {
+            return mActionButtonValues.Values.All(values => values.Values.All(value => !string.IsNullOrWhiteSpace(value)));
         }
 
         protected void LoadPreviewHandler(SDO sdo)
@@ -441,13 +469,13 @@ namespace WPF.Cmd.Workspace
                 var request = new SDO();
                 var response = new SDO();
 
-                request.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACEDELETE;
-                request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACECOMMAND, 0, (int)WorkspaceCommandCode.WSCDELETE);
+                request.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACEDELETE;
+                request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACECOMMAND, 0, (int)WorkspaceCommandCode.WSCDELETE);
                 workspacesToDelete.ForEach(item =>
                 {
                     // One WORKSPACENAME row per deleted layout, rows 0..n-1, all sent in a single
                     // request.
-                    request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, count++, item.Name);
+                    request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, count++, item.Name);
                     mWorkspaces.Remove(item);
                 });
 
@@ -474,9 +502,9 @@ namespace WPF.Cmd.Workspace
             var request = new SDO();
             var response = new SDO();
 
-            request.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACEDELETE;
-            request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, 0, workspace.Name);
-            request.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACECOMMAND, 0, (int)WorkspaceCommandCode.WSCDELETE);
+            request.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACEDELETE;
+            request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, 0, workspace.Name);
+            request.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACECOMMAND, 0, (int)WorkspaceCommandCode.WSCDELETE);
 
             // Called directly rather than through SendCmdMessage, so it throws when CmdMessage has
             // no subscriber.
@@ -491,11 +519,11 @@ namespace WPF.Cmd.Workspace
             var sdo = new SDO();
             var response = new SDO();
 
-            sdo.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACE;
-            sdo.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACECLOSE, 0, true);
-            sdo.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.FLAGS, 0, 0);
+            sdo.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACE;
+            sdo.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACECLOSE, 0, true);
+            sdo.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.FLAGS, 0, 0);
             // Assumes a selection; the command's can-execute keeps this from running with none.
-            sdo.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME, 0, SelectedWorkspace.Name);
+            sdo.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME, 0, SelectedWorkspace.Name);
 
             SendCmdMessage(sdo, response);
         }
@@ -512,11 +540,11 @@ namespace WPF.Cmd.Workspace
                 var sdo = new SDO();
                 var response = new SDO();
 
-                sdo.Topic = (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACE;
+                sdo.Topic = (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACE;
 
                 // Asks the host for a preview of the newly selected layout; the reply arrives
                 // later as WORKSPACEPREVIEW.
-                sdo.SetAtGrow((SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAMETEXT, 0, SelectedWorkspace.Name);
+                sdo.SetAtGrow((SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAMETEXT, 0, SelectedWorkspace.Name);
                 SendCmdMessage(sdo, response);
             }
         }
@@ -562,19 +590,19 @@ namespace WPF.Cmd.Workspace
         {
             switch (sdo.Topic)
             {
-                case (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACERESPONSE:
+                case (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACERESPONSE:
                     // Here the layout rows sit inside a nested WORKSPACELIST SDO; a missing list
                     // yields an empty SDO and so an empty reflection.
-                    var listSDO = SdoHelper.Query<SDO>(sdo, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACELIST, 0, new SDO());
-                    SdoHelper.ReflectObservableCollectionFromSdoField(mWorkspaces, listSDO, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME,
+                    var listSDO = SdoHelper.Query<SDO>(sdo, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACELIST, 0, new SDO());
+                    SdoHelper.ReflectObservableCollectionFromSdoField(mWorkspaces, listSDO, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME,
                         (data, row) =>
                         {
-                            return !SdoHelper.Query<bool>(data, (SdoField)ZALNORO.FieldsAndTopics.Field.WORKSPACEHIDDEN, row);
+                            return !SdoHelper.Query<bool>(data, (SdoField)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACEHIDDEN, row);
                         });
                     RaisePropertyChanged(nameof(Workspaces));
                     break;
 
-                case (SdoTopic)ZALNORO.FieldsAndTopics.Topic.WORKSPACEPREVIEW:
+                case (SdoTopic)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.WORKSPACEPREVIEW:
                     LoadPreviewHandler(sdo);
                     break;
             }

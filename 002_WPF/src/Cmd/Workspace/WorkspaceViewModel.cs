@@ -1,4 +1,5 @@
 using ZALNORO.Client.Core.Cmd.Managed;
+using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using System.Collections.Generic;
 using System.Windows.Input;
 using WPF.Common;
@@ -7,18 +8,6 @@ namespace WPF.Cmd.Workspace
 {
     public partial class WorkspaceViewModel : WorkspaceViewModelBase
     {
-        /// <summary>
-        /// SaveMetaDataCanUpdateState also refreshes button state each time the command's
-        /// CanExecute is queried.
-        /// </summary>
-        public WorkspaceViewModel()
-            : base()
-        {
-            this.SaveWorkspaceMetaDataCommand = new DelegateCommand(SaveMetaData, SaveMetaDataCanUpdateState);
-            this.AddWorkspaceCommand = new DelegateCommand(AddWorkspace, null);
-            this.AuthoriseWorkspaceCommand = new DelegateCommand(AuthoriseWorkspace, null);
-        }
-
         protected void SaveMetaData()
         {
             SDO sdoActionMessage = new SDO();
@@ -55,6 +44,9 @@ namespace WPF.Cmd.Workspace
             this.SendCmdMessage(sdoWorkspaceClicked, sdoResponse);
         }
 
+        /// <summary>
+        /// Also refreshes button state each time the save command's CanExecute is queried.
+        /// </summary>
         protected bool SaveMetaDataCanUpdateState()
         {
             // Maps the save button to the current name so its state follows that value.

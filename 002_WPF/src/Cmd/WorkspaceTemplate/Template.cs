@@ -18,7 +18,7 @@ namespace WPF.Cmd.WorkspaceTemplate
         }
 
         private string _name;
-        [SDOField((ushort)ZALNORO.FieldsAndTopics.Field.WORKSPACENAME)]
+        [SDOField((ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACENAME)]
         public string Name
         {
             get => _name;
@@ -26,7 +26,7 @@ namespace WPF.Cmd.WorkspaceTemplate
         }
 
         private string _description;
-        [SDOField((ushort)ZALNORO.FieldsAndTopics.Field.DESCRIPTION)]
+        [SDOField((ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.DESCRIPTION)]
         public string Description
         {
             get => _description;
@@ -34,7 +34,7 @@ namespace WPF.Cmd.WorkspaceTemplate
         }
 
         private string _group;
-        [SDOField((ushort)ZALNORO.FieldsAndTopics.Field.WORKSPACETEMPLATE_GROUP)]
+        [SDOField((ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WORKSPACETEMPLATE_GROUP)]
         public string Group
         {
             get => _group;

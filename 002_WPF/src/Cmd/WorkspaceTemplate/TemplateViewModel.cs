@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
 using WPF.Common;
+using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.Cmd.WorkspaceTemplate
 {
@@ -62,14 +63,14 @@ namespace WPF.Cmd.WorkspaceTemplate
         [ZalnoroComponent(ZalnoroComponentMethod.OnData)]
         public bool OnData(SDO sdo, int? nRequestID)
         {
-            if (sdo.Topic == FieldsAndTopics.Topics.WorkspaceTemplate)
+            if (sdo.Topic == FieldsAndTopics.SdoTopic.WorkspaceTemplate)
             {
                 // Only rows whose show-in-command flag is true are kept; a row without the flag
                 // counts as false and is left out.
-                mTemplates.ReflectObservableCollectionFromSdoField<Template>(sdo, FieldsAndTopics.Fields.CMD_TEMPLATE_NAME,
+                mTemplates.ReflectObservableCollectionFromSdoField<Template>(sdo, FieldsAndTopics.SdoField.CMD_TEMPLATE_NAME,
                     (data, row) =>
                     {
-                        return data.Query<bool>(FieldsAndTopics.Fields.CMD_FILTER_TEMPLATE_SHOW_IN_CMD, row, false);
+                        return data.Query<bool>(FieldsAndTopics.SdoField.CMD_FILTER_TEMPLATE_SHOW_IN_CMD, row, false);
                     });
 
                 // The view-all option is added on every WorkspaceTemplate update, so repeated
@@ -103,12 +104,12 @@ namespace WPF.Cmd.WorkspaceTemplate
             SDO sdoOpen = new SDO();
             SDO sdoDiscard = new SDO();
 
-            sdoOpen.Topic = FieldsAndTopics.Topics.CMD_TOPIC_SCREEN_WORKSPACE;
-            sdoOpen.SetAtGrow<string>(FieldsAndTopics.Fields.CMD_TEMPLATE_NAME, 0, SelectedTemplate.Name);
-            sdoOpen.SetAtGrow(FieldsAndTopics.Fields.CMD_SCREEN_DESCRIPTION, 0, SelectedTemplate.Description);
-            sdoOpen.SetAtGrow(FieldsAndTopics.Fields.CMD_WORKSPACE_SHOW_OPTION, 0, true);
+            sdoOpen.Topic = FieldsAndTopics.SdoTopic.CMD_TOPIC_SCREEN_WORKSPACE;
+            sdoOpen.SetAtGrow<string>(FieldsAndTopics.SdoField.CMD_TEMPLATE_NAME, 0, SelectedTemplate.Name);
+            sdoOpen.SetAtGrow(FieldsAndTopics.SdoField.CMD_SCREEN_DESCRIPTION, 0, SelectedTemplate.Description);
+            sdoOpen.SetAtGrow(FieldsAndTopics.SdoField.CMD_WORKSPACE_SHOW_OPTION, 0, true);
             // The components-only flag is set only when the blank worksheet is chosen.
-            sdoOpen.SetAtGrow(FieldsAndTopics.Fields.CMD_WORKSPACE_TEMPLATE_SHOW_ONLY_COMPONENTS, 0, SelectedTemplate.Name == Constants.blankWorkSheet);
+            sdoOpen.SetAtGrow(FieldsAndTopics.SdoField.CMD_WORKSPACE_TEMPLATE_SHOW_ONLY_COMPONENTS, 0, SelectedTemplate.Name == Constants.blankWorkSheet);
             // This throws if nothing has subscribed to CmdMessage.
             CmdMessage(sdoOpen, sdoDiscard);
         }
@@ -125,8 +126,8 @@ namespace WPF.Cmd.WorkspaceTemplate
         {
             SDO sdoData = new SDO();
             SDO sdoDiscard = new SDO();
-            sdoData.Topic = FieldsAndTopics.Topics.CMD_TOPIC_SCREEN_WORKSPACE;
-            sdoData.SetAtGrow(FieldsAndTopics.Fields.CMD_SCREEN_CLOSE, 0, true);
+            sdoData.Topic = FieldsAndTopics.SdoTopic.CMD_TOPIC_SCREEN_WORKSPACE;
+            sdoData.SetAtGrow(FieldsAndTopics.SdoField.CMD_SCREEN_CLOSE, 0, true);
             CmdMessage(sdoData, sdoDiscard);
         }
     }

@@ -1,3 +1,4 @@
+using EClientField = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 using ZALNORO.Client.Core.Cmd.Managed;
 using System;
 

@@ -14,6 +14,7 @@ using WPF.Common.Resources;
 using WPF.Price.YellowStrip;
 using WPF.Price.DepthView;
 using System.Windows.Controls.Primitives;
+using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.Price.Depth
 {

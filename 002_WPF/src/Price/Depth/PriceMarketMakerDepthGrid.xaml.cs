@@ -10,6 +10,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using ZALNORO.Client.Core.Cmd.Managed;
 using WPF.Common;
+using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.Price.Depth
 {

@@ -4,6 +4,7 @@ using System;
 using System.Windows.Input;
 using System.Timers;
 using System.Windows.Threading;
+using SdoFields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 
 namespace WPF.Price.DetailedQuote {
   /// <summary>
@@ -143,22 +144,22 @@ namespace WPF.Price.DetailedQuote {
     [Common.ZalnoroComponentAttribute(Common.ZalnoroComponentMethod.OnSaveFormat)]
     public bool OnSaveFormat(SDO sdo) {
         // Only the data-source visibility flag is saved, at row 0 of FormatSettings.
-        sdo.SetAtGrow((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.FormatSettings, 0, Data.UserShowDS);
+        sdo.SetAtGrow((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.FormatSettings, 0, Data.UserShowDS);
         return true;
     }
 
     [Common.ZalnoroComponentAttribute(Common.ZalnoroComponentMethod.OnLoadFormat)]
     public bool OnLoadFormat(SDO sdo) {
         // If no format is saved, the data source is shown by default.
-        Data.UserShowDS = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.FormatSettings, 0, true);
+        Data.UserShowDS = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.FormatSettings, 0, true);
         return true;
     }
 
     private void QuotePriceData(SDO sdo) {
       // One SDO can carry many rows; only rows whose RowId equals QuoteRowID are applied.
-      int rows = sdo.GetRowCount((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.RowId);
+      int rows = sdo.GetRowCount((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.RowId);
       for (int i = 0 ; i < rows ; ++i) {
-        int rowid = Common.SdoHelper.Query<int>(sdo, ((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.RowId), i, -1);
+        int rowid = Common.SdoHelper.Query<int>(sdo, ((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.RowId), i, -1);
         if ( rowid == QuoteRowID ) {
           if ((ushort)sdo.Topic == ((ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.QuotePrice)){
             string sec = Common.SdoHelper.Query<string>(sdo, SdoField.Security, 0, "");
@@ -193,9 +194,9 @@ namespace WPF.Price.DetailedQuote {
     /// Copies every row that matches QuoteRowID, with no topic check.
     /// </summary>
     private void ExtraPrice(SDO sdo) {
-      int rows = sdo.GetRowCount((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.RowId);
+      int rows = sdo.GetRowCount((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.RowId);
       for (int i = 0 ; i < rows ; ++i) {
-        int rowid = Common.SdoHelper.Query<int>(sdo, ((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.RowId), i, -1);
+        int rowid = Common.SdoHelper.Query<int>(sdo, ((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.RowId), i, -1);
         if ( rowid == QuoteRowID ) {
             sdo.ReflectTo(Data, i);
         }
@@ -204,9 +205,9 @@ namespace WPF.Price.DetailedQuote {
 
     private void WPFAction(SDO sdo) {
       // The action name is read from row 0 of Action. Unknown names do nothing.
-      switch (Common.SdoHelper.Query<string>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.Action, 0, "")) {
+      switch (Common.SdoHelper.Query<string>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.Action, 0, "")) {
         case "SetRowID":
-          QuoteRowID = Common.SdoHelper.Query<int>(sdo, ((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.RowId), 0, -1);
+          QuoteRowID = Common.SdoHelper.Query<int>(sdo, ((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.RowId), 0, -1);
           break;
         case "ReqData":
           // Copies Data into the incoming SDO, so the caller reads the reply from the same object.
@@ -216,7 +217,7 @@ namespace WPF.Price.DetailedQuote {
           sdo.ReflectTo(Data, 0);
           break;
         case "ShowHide":
-          TopRowVisible = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.Visible, 0, true);
+          TopRowVisible = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.Visible, 0, true);
           break;
         case "SetAlert":
             SetAlert(sdo);
@@ -234,10 +235,10 @@ namespace WPF.Price.DetailedQuote {
     }
     private void SetAlert(SDO sdo) {
         // Opacity is kept at exactly 1.0 or 0.0. OnReportClick and OnToolTip compare against 1.0.
-        AlertTriangleOpacity = Common.SdoHelper.Query<bool>(sdo,(SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertVisible, 0, false) ? 1.0 : 0.0;
-        AlertBlink = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertBlink, 0, false);
+        AlertTriangleOpacity = Common.SdoHelper.Query<bool>(sdo,(SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertVisible, 0, false) ? 1.0 : 0.0;
+        AlertBlink = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertBlink, 0, false);
         
-        bool stopAlertBlinking = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertStopBlinking, 0, false);
+        bool stopAlertBlinking = Common.SdoHelper.Query<bool>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertStopBlinking, 0, false);
         if (!stopAlertBlinking)
         {
             AlertDispatchTimer.Stop();
@@ -250,10 +251,10 @@ namespace WPF.Price.DetailedQuote {
         }
         // The colour changes only when exactly three components are given. Otherwise the earlier
         // colour is kept.
-        if (sdo.GetRowCount((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertColour) == 3)
-            TriangleColour = new Tuple<int, int, int>(Common.SdoHelper.Query<int>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertColour, 0, 0), 
-                                                    Common.SdoHelper.Query<int>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertColour, 1, 0),
-                                                    Common.SdoHelper.Query<int>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.WPF_AlertColour, 2, 0));
+        if (sdo.GetRowCount((SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertColour) == 3)
+            TriangleColour = new Tuple<int, int, int>(Common.SdoHelper.Query<int>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertColour, 0, 0), 
+                                                    Common.SdoHelper.Query<int>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertColour, 1, 0),
+                                                    Common.SdoHelper.Query<int>(sdo, (SdoField)(ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.WPF_AlertColour, 2, 0));
     }
 
     private void StopAlertBlinking(object sender, EventArgs e)
@@ -317,8 +318,8 @@ namespace WPF.Price.DetailedQuote {
       if (string.IsNullOrEmpty(Data.Security) == false && string.IsNullOrEmpty(Data.Exchange) == false) {
         SDO req = new SDO();
         req.Topic = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.DragAndDrop;
-        req.Add(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.Security, Data.Security);
-        req.Add(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoFields.Exchange, Data.Exchange);
+        req.Add(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.Security, Data.Security);
+        req.Add(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.Exchange, Data.Exchange);
         RequestCmdAction(req);
       }
     }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using WPF.Common;
+using Fields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 
 namespace WPF.Price.YellowStrip
 {

@@ -2,6 +2,8 @@ using System;
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using WPF.Common;
+using Fields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
+using Topics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic;
 
 namespace WPF.Price.YellowStrip
 {

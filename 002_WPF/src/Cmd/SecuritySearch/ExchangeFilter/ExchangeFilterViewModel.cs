@@ -1,7 +1,6 @@
 #region Imports
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ModelLayer.Cmd.Managed.Framework.Client.Modelling.SecuritySearch;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -53,7 +52,7 @@ namespace WPF.Cmd.SecuritySearch.ExchangeFilter
             ZALNORO.Client.Core.Cmd.Managed.SDO viewInteropSdo = new ZALNORO.Client.Core.Cmd.Managed.SDO();
             viewInteropSdo.SetAtGrow(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.Topic, 0, (ushort)ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic.FilterSetToCookie);
             viewInteropSdo.SetAtGrow(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.Source, 0, 1);
-            viewInteropSdo.SetAtGrow(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.FilterCam, 0, (ushort)ZALNORO.System.Interop.Niid.FilterBox.ExchangeFilterCam);
+            viewInteropSdo.SetAtGrow(ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField.FilterCam, 0, (ushort)FilterBox.ExchangeFilterCam);
 
             int index = 0;
             foreach (string item in FilterProperties.SelectedExchange)

@@ -3,10 +3,12 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Windows.Input;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.Desktop.HostServices.Cmd.Managed.Common;
 using WPF.Common;
 using WPF.Cmd.SecuritySearch.SecondaryFilter;
 using WPF.Cmd.SecuritySearch.SectypeFilter;
+using SearchSvcFieldsEnum = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
+using TopicStatusEnum = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
+using SearchSvcTopicsEnum = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic;
 
 namespace WPF.Cmd.SecuritySearch.SearchHistory
 {
@@ -163,7 +165,7 @@ namespace WPF.Cmd.SecuritySearch.SearchHistory
         [ZalnoroComponent(ZalnoroComponentMethod.OnData)]
         public bool OnData(ZALNORO.Client.Core.Cmd.Managed.SDO sdo, int? nRequestID)
         {
-            if (sdo.Topic == (ushort)SearchSvcTopicsEnum.SSWCH_TOPIC_STATUS_CHANGE)
+            if (sdo.Topic == SearchSvcTopicsEnum.SSWCH_TOPIC_STATUS_CHANGE)
             {
                 // Only a positive status type records a search; zero or negative status changes
                 // are ignored.

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Threading;
-using ZALNORO.Desktop.HostServices.Cmd.Managed.Common;
 using WPF.Common;
 
 namespace WPF.Cmd.SecuritySearch.SecondaryFilter

@@ -8,7 +8,10 @@ using System.Windows.Input;
 using WPF.Cmd.SecuritySearch.SecondaryFilter.ClassificationFilter;
 using WPF.Cmd.SecuritySearch.SecondaryFilter.CurrencyFilter;
 using WPF.Cmd.SecuritySearch.SecondaryFilterModel.SecFilterVisibility;
+using SecFilterVisibility = WPF.Cmd.SecuritySearch.SecondaryFilterModel.SecFilterVisibility;
 using WPF.Common;
+using SecuritySearchFields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
+using EquitySecuritySearchFields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 
 namespace WPF.Cmd.SecuritySearch.SecondaryFilter
 {

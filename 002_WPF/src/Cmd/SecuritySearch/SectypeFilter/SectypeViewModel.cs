@@ -1,12 +1,13 @@
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.Client.Core.Cmd.Managed.Message.Data;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using WPF.Common;
 using WPF.Controls;
+using Field = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
+using Topics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic;
 
 namespace WPF.Cmd.SecuritySearch.SectypeFilter
 {

@@ -1,19 +1,13 @@
 #region Imports
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.Client.Core.Framework.Messaging.Zalnoro.Managed;
-using ZALNORO.Client.Core.Messaging.Constants;
-using ZALNORO.Client.Core.Security.PermissionsAndUserDetails;
-using ModelLayer.Cmd.Managed.Framework.Client.Modelling.SecuritySearch;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using WPF.Cmd.SecuritySearch.CountryFilter;
-using WPF.Cmd.SecuritySearch.SecTypeAllocation;
 using WPF.Cmd.SecuritySearch.SectypeFilter;
 using WPF.Common;
-using ExtensionMethods = ModelLayer.Cmd.Managed.Framework.Modelling.ExtensionMethods;
 #endregion
 namespace WPF.Cmd.SecuritySearch.WatchlistSearch
 {

@@ -1,4 +1,3 @@
-using ZALNORO.Client.Core.Cmd.Managed.Message.Data;
 using System.Windows;
 using System.Windows.Controls;
 using WPF.Cmd.SecuritySearch;

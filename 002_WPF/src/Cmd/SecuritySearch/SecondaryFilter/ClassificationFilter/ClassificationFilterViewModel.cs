@@ -1,9 +1,5 @@
 using ZALNORO.Client.Core.Cmd.Managed;
-using ZALNORO.Client.Core.Cmd.Managed.Common;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
-using ZALNORO.Client.Core.Cmd.Managed.Message;
-using ZALNORO.Client.Core.Cmd.Managed.Message.Crud;
-using ZALNORO.Client.Core.Cmd.Managed.Message.Data;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -16,6 +12,7 @@ using WPF.Common;
 using WPF.Controls;
 using WPF.Cmd.SecuritySearch;
 using System.Linq;
+using Topics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic;
 
 namespace WPF.Cmd.SecuritySearch.SecondaryFilter.ClassificationFilter
 {
@@ -56,11 +53,11 @@ namespace WPF.Cmd.SecuritySearch.SecondaryFilter.ClassificationFilter
                 ObservableCollection<ClassificationFilterModel> col2 = null;
                 ObservableCollection<ClassificationFilterModel> col3 = null;
                 int nPrevLevel = 0;
-                for (int idx = 0; idx < sdo.GetRowCount(SecuritySearchFilterProperties.GICSSearchFilter.GICS_LEVEL_STR); ++idx)
+                for (int idx = 0; idx < sdo.GetRowCount(SdoField.GICS_LEVEL_STR); ++idx)
                 {
-                    long lGICSLowCode = SdoHelper.Query<long>(sdo, SecuritySearchFilterProperties.GICSSearchFilter.GICS_LEVEL_CODE_STR, idx);
+                    long lGICSLowCode = SdoHelper.Query<long>(sdo, SdoField.GICS_LEVEL_CODE_STR, idx);
                     long lGICSHighCode = lGICSLowCode;                    
-                    string strGICSCode = SdoHelper.Query<string>(sdo, SecuritySearchFilterProperties.GICSSearchFilter.GICS_LEVEL_STR, idx, "");
+                    string strGICSCode = SdoHelper.Query<string>(sdo, SdoField.GICS_LEVEL_STR, idx, "");
                     string strGICSWithDigitsOnly = Regex.Match(strGICSCode, @"\d+").Value;
                     string strGICSWithLettersOnly = Regex.Replace(strGICSCode, "[^a-zA-Z&\\s]", string.Empty).Trim();
 
@@ -136,7 +133,7 @@ namespace WPF.Cmd.SecuritySearch.SecondaryFilter.ClassificationFilter
         {
             if ((Topics)sdo.Topic == Topics.SECURITY_CLASSIFICATION_BASED_ON_GICS_CODE)
             {//from the underlying code          
-                string strGICSCode = GetGICSValidDigitsOnly(SdoHelper.Query<int>(sdo, SecuritySearchFilterProperties.GICSSearchFilter.GICS_FIELD).ToString());
+                string strGICSCode = GetGICSValidDigitsOnly(SdoHelper.Query<int>(sdo, SdoField.GICS_FIELD).ToString());
                 if (strGICSCode.Length > 0)
                 {
                     //for each root, recursively - children && children...

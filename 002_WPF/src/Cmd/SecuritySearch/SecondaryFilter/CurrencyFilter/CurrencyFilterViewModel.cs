@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows.Input;
 using WPF.Common;
+using SecuritySearchFields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 
 namespace WPF.Cmd.SecuritySearch.SecondaryFilter.CurrencyFilter
 {

@@ -5,6 +5,7 @@ using System.Linq;
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using WPF.Cmd.SecuritySearch.SectypeFilter;
+using ResearchFieldsEnum = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 
 namespace WPF.Cmd.SecuritySearch.SecondaryFilterModel.SecFilterVisibility
 {

@@ -89,6 +89,7 @@ namespace ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics
 		topicCFD_MR_GET_TIME_CHANGE = 30067,
 		topicCFD_MR_GET_TIME_RANGE = 30068,
 		wmtTopFirstQuote = 30069,
+		SSWCH_TOPIC_STATUS_CHANGE = 30070,
 	}
 }
 
