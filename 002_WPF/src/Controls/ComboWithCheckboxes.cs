@@ -145,9 +145,45 @@ namespace WPF.Controls
         }
 
 
+        /// <summary>
+        /// False lets one item at most be ticked: ticking an item unticks the others.
+        /// </summary>
+        public static readonly DependencyProperty IsMultiSelectProperty = DependencyProperty.Register(nameof(IsMultiSelect),
+            typeof(bool), typeof(ComboWithCheckboxes), new PropertyMetadata(true));
+
+        public bool IsMultiSelect
+        {
+            get { return (bool)GetValue(IsMultiSelectProperty); }
+            set { SetValue(IsMultiSelectProperty, value); }
+        }
+
+        /// <summary>
+        /// The template of each item's content beside its check box.
+        /// </summary>
+        public static readonly DependencyProperty ItemTemplateProperty = DependencyProperty.Register(nameof(ItemTemplate),
+            typeof(DataTemplate), typeof(ComboWithCheckboxes));
+
+        public DataTemplate ItemTemplate
+        {
+            get { return (DataTemplate)GetValue(ItemTemplateProperty); }
+            set { SetValue(ItemTemplateProperty, value); }
+        }
+
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-
+            object clicked = (sender as FrameworkElement)?.DataContext;
+            if (!IsMultiSelect && clicked != null && (sender as CheckBox)?.IsChecked == true && this.ItemsSource is IEnumerable items)
+            {
+                foreach (object item in items)
+                {
+                    var prop = item.GetType().GetProperty("IsSelected");
+                    if (item != clicked && prop != null)
+                    {
+                        prop.SetValue(item, false, null);
+                    }
+                }
+            }
+            SetText();
         }
 
         /// <summary>

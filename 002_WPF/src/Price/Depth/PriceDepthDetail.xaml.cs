@@ -9,10 +9,7 @@ using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 using WPF.Common;
-using WPF.Common.Controls;
-using WPF.Common.Resources;
 using WPF.Price.YellowStrip;
-using WPF.Price.DepthView;
 using System.Windows.Controls.Primitives;
 using FieldsAndTopics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 

@@ -4,6 +4,7 @@ using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 using WPF.Common;
 using Fields = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 using Topics = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoTopic;
+using EXTRA_FIELD_ID = ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics.SdoField;
 
 namespace WPF.Price.YellowStrip
 {
@@ -137,7 +138,7 @@ namespace WPF.Price.YellowStrip
 
 
         [ZalnoroComponent(ZalnoroComponentMethod.OnData)]
-        public bool OnData(SDO sdo, int? nRequestID)
+        public bool OnData(SDO sdo, int? nRequestID = null)
         {
             if ((Topics)sdo.Topic == Topics.TOPIC_QUOTE_RESPONSE)
             {

@@ -17,7 +17,6 @@ using System.Runtime.ConstrainedExecution;
 
 using ZALNORO.Client.Core.Cmd.Managed;
 
-using Cmd;
 using Visifire.Charts;
 using Visifire.Gauges;
 

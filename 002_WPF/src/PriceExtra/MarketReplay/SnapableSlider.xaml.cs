@@ -6,7 +6,6 @@ using System.Windows;
 using ZALNORO.Client.Core.Cmd.Managed;
 using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
-using WPF.Trading.MarketReplay;
 using System.Windows.Controls;
 using System.Security;
 using System.Windows.Input;
@@ -14,9 +13,7 @@ using System.Windows.Input;
 using Visifire.Charts;
 using System.Windows.Controls.Primitives;
 using Visifire.Gauges;
-using Visifire.Commons;
 using System.Globalization;
-using Cmd;
 
 namespace WPF.PriceExtra.MarketReplay
 {

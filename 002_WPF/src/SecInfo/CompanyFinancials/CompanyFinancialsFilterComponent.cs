@@ -55,7 +55,7 @@ namespace WPF.SecInfo.CompanyFinancials
             button.Topic = SdoTopic.SecInfoCompanyFinancialFilterTopic;
             button.SetAtGrow(SdoField.ButtonName, 0, view.ExpandCollapseButton.Name);
             button.SetAtGrow(SdoField.DesktopState, 0, 1);
-            RequestDataSDO(button, autoUpdate: false);
+            RequestDataSDO(button, bVirtual: false);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace WPF.SecInfo.CompanyFinancials
                 sdo.ClearField(SdoField.ReportPeriodIdentifier);
             }
             sdo.SetAtGrow(SdoField.DesktopState, 0, 1);
-            RequestDataSDO(sdo, autoUpdate: false);
+            RequestDataSDO(sdo, bVirtual: false);
             return true;
         }
 

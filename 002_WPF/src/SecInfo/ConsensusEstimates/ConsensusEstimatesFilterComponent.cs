@@ -5,7 +5,6 @@ namespace WPF.SecInfo.ConsensusEstimates
     using System.Windows.Controls;
     using WPF.Common;
     using WPF.Controls;
-    using WPF.SecNavEdit;
     using CurrencyControl = WPF.Controls.Currency;
     using Cmd = ZALNORO.Client.Core.Cmd.Managed;
     using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;

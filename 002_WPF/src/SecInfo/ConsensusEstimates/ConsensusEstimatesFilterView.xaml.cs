@@ -1,7 +1,6 @@
 namespace WPF.SecInfo.ConsensusEstimates
 {
     using System.Windows.Controls;
-    using WPF.SecNavEdit;
 
     /// <summary>
     /// Interaction logic for ConsensusEstimatesFilterView.xaml

@@ -7,7 +7,6 @@ using System.Windows.Controls.Primitives;
 
 using WPF.Common;
 
-using Cmd161;
 
 using ZALNORO.Client.Core.Cmd.Managed;
 
@@ -16,7 +15,6 @@ using System.Security;
 using System.Windows.Input;
 
 using WPF.SecInfo;
-using WPF.Http.Managed;
 
 using System.Windows.Media.Animation;
 
@@ -24,7 +22,6 @@ using System.Windows.Media.Animation;
 
 using Visifire.Charts;
 
-using WPF.SecInfo.MTP;
 
 
 namespace WPF.SecInfo.SecurityInfo
@@ -74,7 +71,7 @@ namespace WPF.SecInfo.SecurityInfo
             m_drillDownDetailText.Text = "Select a column for details";
             
             // The Show Today button appears only for intraday periods.
-            if ((TimePeriodCB.SelectedValue as TimePeriod).TimeSeriesType == MarketFragmentationLogic.TimeSeriesCategory.Intraday)
+            if ((TimePeriodCB.SelectedValue as TimePeriod).TimeSeriesType == TimeSeriesType.Intraday)
             {
                 m_showTodayButton.Visibility = System.Windows.Visibility.Visible;
             }

@@ -331,7 +331,7 @@ namespace WPF.SecInfo.SecurityInfo
                     sdo.GetAt<string>(SdoField.FieldDataSource, 0, out dataSource);
 
                     // Convert to SDO rows with calculated fields
-                    List<SDORowWithCalculatedFields> srwcfList = sdo.ToRowsWithCalculatedFields(m_timeSeriesCellsTypeMap, m_timeSeriesCellCalculatedFields);
+                    SDORowWithCalculatedFields[] srwcfList = sdo.ToRowsWithCalculatedFields(m_timeSeriesCellsTypeMap, m_timeSeriesCellCalculatedFields);
                     foreach (SDORowWithCalculatedFields srwcf in srwcfList)
                     {
                         nextDataSet.Add(srwcf);

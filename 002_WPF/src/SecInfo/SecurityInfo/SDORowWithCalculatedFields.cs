@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Data;
 using ZALNORO.Client.Core.Cmd.Managed;
+using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 namespace WPF.SecInfo.SecurityInfo
 {

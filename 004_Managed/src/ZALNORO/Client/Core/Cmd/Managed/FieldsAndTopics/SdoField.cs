@@ -299,5 +299,10 @@ namespace ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics {
         GICS_FIELD = 30290,
         GICS_LEVEL_CODE_STR = 30291,
         GICS_LEVEL_STR = 30292,
+        efidNotifyEnlargeYellowStrip = 30293,
+        efidNotifyShowVolume = 30294,
+        efidNotifyShowYellowStrip = 30295,
+        efidNotifySupplyDataSource = 30296,
+        efidPhoneSystemEnabled = 30297,
     }
 }
