@@ -83,5 +83,14 @@ namespace Enterprise.Tests {
             Connect(6, "Quote", "Security", "0", "SecurityText", "BHP.ASX");
             Assert.IsTrue(WaitForValue(5, DataServer.ErrorInvalidParameterValue.ToString()));
         }
+
+        [TestMethod]
+        public void ComRegistrationAddsAndRemovesTheProgrammableKey() {
+            string key = "CLSID\\{" + typeof(RtdServer).GUID.ToString().ToUpper() + "}\\Programmable";
+            RtdServer.RegisterFunction(typeof(RtdServer));
+            Assert.IsNotNull(Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key));
+            RtdServer.UnregisterFunction(typeof(RtdServer));
+            Assert.IsNull(Microsoft.Win32.Registry.ClassesRoot.OpenSubKey(key));
+        }
     }
 }
