@@ -34,7 +34,12 @@ namespace Host
 
         public IEnumerable<string> ButtonIds
         {
-            get { return mCustomUI.Descendants(s_ns + "button").Select(b => (string)b.Attribute("id")); }
+            get { return Buttons.Select(b => (string)b.Attribute("id")); }
+        }
+
+        IEnumerable<XElement> Buttons
+        {
+            get { return mCustomUI.Descendants(s_ns + "button"); }
         }
 
         public bool Enabled(string id) { return (bool)Callback(ButtonCallback(id, "getEnabled"), new Control(id)); }
@@ -43,14 +48,15 @@ namespace Host
         public void Click(string id) { Callback(ButtonCallback(id, "onAction"), new Control(id)); }
         public object Image(string id)
         {
-            XElement button = mCustomUI.Descendants(s_ns + "button").First(b => (string)b.Attribute("id") == id);
+            XElement button = Buttons.First(b => (string)b.Attribute("id") == id);
             return Callback((string)mCustomUI.Attribute("loadImage"), (string)button.Attribute("image"));
         }
 
         string ButtonCallback(string id, string attribute)
         {
-            XElement button = mCustomUI.Descendants(s_ns + "button").FirstOrDefault(b => (string)b.Attribute("id") == id);
-            return button != null ? (string)button.Attribute(attribute) : (string)mCustomUI.Descendants(s_ns + "button").First().Attribute(attribute);
+            // An id the ribbon does not hold is asked of the callback that its buttons name.
+            XElement button = Buttons.FirstOrDefault(b => (string)b.Attribute("id") == id) ?? Buttons.First();
+            return (string)button.Attribute(attribute);
         }
 
         object Callback(string name, object argument)

@@ -137,9 +137,10 @@ namespace DfsCmd
 
         internal static void MetaData(MetaDataSoapRequest requester, string requestId, string token, string methodName, MetaDataKind kind)
         {
+            VariantReply reply = new VariantReply { Requester = requester, RequestId = requestId };
             if (token == null || token != DfsZalnoro.Application.Token)
             {
-                new VariantReply { Requester = requester, RequestId = requestId }.Error(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", methodName);
+                reply.Error(ErrorSessionKeyInvalid, "The desktop web services session token is invalid", methodName);
                 return;
             }
             if (kind == MetaDataKind.Methods)
@@ -157,7 +158,7 @@ namespace DfsCmd
             Method method = Find(methodName);
             if (method == null)
             {
-                new VariantReply { Requester = requester, RequestId = requestId }.Error(ErrorInvalidMethod, "Invalid method [" + methodName + "]", methodName);
+                reply.Error(ErrorInvalidMethod, "Invalid method [" + methodName + "]", methodName);
                 return;
             }
             object sdo;
@@ -174,9 +175,9 @@ namespace DfsCmd
         static Method Find(string name)
         {
             Method method;
-            if (name != null && !Methods.TryGetValue(name, out method) && name.EndsWith("Updates") && Methods.TryGetValue(name.Substring(0, name.Length - 7), out method))
-                return method;
-            return name != null && Methods.TryGetValue(name, out method) ? method : null;
+            if (name == null) return null;
+            if (Methods.TryGetValue(name, out method)) return method;
+            return name.EndsWith("Updates") && Methods.TryGetValue(name.Substring(0, name.Length - 7), out method) ? method : null;
         }
 
         internal static void Execute(MetaDataSoapRequest requester, string requestId, object[] request)

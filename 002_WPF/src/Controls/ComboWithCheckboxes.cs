@@ -183,7 +183,6 @@ namespace WPF.Controls
                     }
                 }
             }
-            SetText();
         }
 
         /// <summary>

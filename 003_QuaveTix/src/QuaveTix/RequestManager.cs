@@ -24,7 +24,6 @@ namespace QuaveTix
     private readonly string _url;
     private readonly int _idleRequestLifeSpan;
     private readonly int _requestTimeOut;
-    private readonly int _noDataBlockTime;
     private readonly int _noUpdateBlockTime;
     private readonly bool _mergeUpdates;
     private readonly bool _consolidateUpdates;
@@ -43,7 +42,6 @@ namespace QuaveTix
       _url = url;
       _idleRequestLifeSpan = idleRequestLifeSpan;
       _requestTimeOut = requestTimeOut;
-      _noDataBlockTime = noDataBlockTime;
       _noUpdateBlockTime = noUpdateBlockTime;
       _mergeUpdates = mergeUpdates;
       _consolidateUpdates = consolidateUpdates;
@@ -86,7 +84,7 @@ namespace QuaveTix
       SoapRequest request;
       lock (_requests)
       {
-        if (!_requests.TryGetValue(requestId, out request) || request.Status == RequestStatus.Expired)
+        if (!_requests.TryGetValue(requestId, out request))
         {
           request = new SoapRequest(method, _consolidateUpdates) { DataObject = CreateDataObject() };
           request.ProcessMethodInformation(request.DataObject.GetMethodInformation(method));
