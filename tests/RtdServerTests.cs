@@ -72,6 +72,9 @@ namespace Enterprise.Tests {
         public void PublishedChangeReachesRefreshData() {
             Connect(4, "Quote", "Ask", "0", "SecurityText", "CBA.ASX");
             Assert.IsTrue(WaitForValue(4, "120.32"));
+            // The first WatchList topic fills that method's columns, which reconnects every topic.
+            Connect(7, "WatchList", "LastPrice", "0", "SecurityText", "NAB.ASX");
+            Assert.IsTrue(WaitForValue(7, "34.2"));
             DataServer.Publish("PricingQuoteExGet", "CBA", "AskPrice", "121.5");
             Assert.IsTrue(WaitForValue(4, "121.5"));
         }

@@ -43,6 +43,20 @@ namespace Host
             }
         }
 
+        /// <summary>The commands every mode shares: the data server's publish and the terminal's log-in and log-off.</summary>
+        public static bool Shared(string[] words)
+        {
+            if (words.Length == 5 && words[0] == "publish")
+                DfsCmd.DataServer.Publish(words[1], words[2], words[3], words[4]);
+            else if (words.Length == 1 && words[0] == "login")
+                DfsZalnoro.Application.LogIn();
+            else if (words.Length == 1 && words[0] == "logoff")
+                DfsZalnoro.Application.LogOff();
+            else
+                return false;
+            return true;
+        }
+
         public static void Pump()
         {
             DispatcherFrame frame = new DispatcherFrame();

@@ -30,13 +30,9 @@ namespace Host
                         lock (DataServer.NotEntitled)
                             if (words[1] == "on") DataServer.NotEntitled.Remove("SecurityConsensusEstimatesForecastPeriodTypeGet");
                             else DataServer.NotEntitled.Add("SecurityConsensusEstimatesForecastPeriodTypeGet");
-                    else if (words.Length == 1 && words[0] == "login")
-                        DfsZalnoro.Application.LogIn();
-                    else if (words.Length == 1 && words[0] == "logoff")
-                        DfsZalnoro.Application.LogOff();
                     else if (words.Length == 1 && words[0] == "shutdown")
                         DfsZalnoro.Application.ShutDownTerminal();
-                    else if (words.Length > 0)
+                    else if (words.Length > 0 && !Program.Shared(words))
                         Console.WriteLine("unknown command");
                 }
                 catch (Exception e)

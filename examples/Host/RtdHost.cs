@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DfsCmd;
 using TelnoTo;
 
 namespace Host
@@ -22,7 +21,7 @@ namespace Host
             server.ServerStart(this);
             Console.WriteLine("RTD server started. Commands:");
             Console.WriteLine("  connect <topic> <method> <columns> <row> <name> <value> ...   e.g. connect 1 Quote Last 0 SecurityText BHP.ASX");
-            Console.WriteLine("  disconnect <topic> | publish <api method> <key> <column> <value> | quit");
+            Console.WriteLine("  disconnect <topic> | publish <api method> <key> <column> <value> | login | logoff | quit");
             string line;
             while ((line = Program.ReadLine(() => Refresh(server))) != null && line.Trim() != "quit")
             {
@@ -37,9 +36,7 @@ namespace Host
                     }
                     else if (words.Length == 2 && words[0] == "disconnect")
                         server.DisconnectData(int.Parse(words[1]));
-                    else if (words.Length == 5 && words[0] == "publish")
-                        DataServer.Publish(words[1], words[2], words[3], words[4]);
-                    else if (words.Length > 0)
+                    else if (words.Length > 0 && !Program.Shared(words))
                         Console.WriteLine("unknown command");
                 }
                 catch (Exception e)

@@ -298,7 +298,7 @@ namespace TelnoTo
 
 						// to make watch list work, initial all possible column at this stage
 						// need to reco all connected topics
-						mProxies.Reset();
+						mProxies.ReconnectAll();
 
 						// to support WatchList completely
 						Array availableCols = (Array)mProxies.GetAPIAvailableColumns("PricingWatchListGet");
