@@ -1,6 +1,6 @@
 // Example host: plays Excel's part for the RTD server and the add-in, pumping the WinForms and WPF
-// queues while it waits for typed commands, and the terminal's part for the desktop web service.
-// Start: mono Host.exe rtd|ribbon|web [settings]
+// queues while it waits for typed commands, a script caller of 005, and the terminal's part for the desktop web service.
+// Start: mono Host.exe rtd|ribbon|request|web [settings]
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
@@ -24,8 +24,9 @@ namespace Host
             {
                 case "rtd": return new RtdHost().Run();
                 case "ribbon": return new RibbonHost().Run();
+                case "request": return new RequestHost().Run();
                 default:
-                    Console.WriteLine("usage: Host.exe rtd|ribbon|web [settings]");
+                    Console.WriteLine("usage: Host.exe rtd|ribbon|request|web [settings]");
                     return 2;
             }
         }
