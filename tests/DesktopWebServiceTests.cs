@@ -92,6 +92,16 @@ namespace Enterprise.Tests {
         }
 
         [TestMethod]
+        public void DataLaterThanTheBlockTimeComesWithTheNextCall() {
+            // The service's no-data block time is 1 s; this method answers after 2 s.
+            string header = "<Identity>" + SessionKey() + "</Identity><RequestID>late-1</RequestID>";
+            string first = Text(Soap("SecurityConsensusEstimatesForecastPeriodTypeGet", header));
+            StringAssert.Contains(first, "<DataRows />");
+            System.Threading.Thread.Sleep(1500);
+            StringAssert.Contains(Text(Soap("SecurityConsensusEstimatesForecastPeriodTypeGet", header)), "<ForecastPeriodType>A</ForecastPeriodType>");
+        }
+
+        [TestMethod]
         public void MethodReferenceIsAnHtmlPage() {
             HttpResponseMessage response = Get("/Documentation/MethodReference.ASPX?" + Credentials + "&mrt=C%23");
             Assert.AreEqual(HttpStatusCode.OK, response.StatusCode);

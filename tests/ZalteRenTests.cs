@@ -78,6 +78,21 @@ namespace Enterprise.Tests {
         }
 
         [TestMethod]
+        public void UpdatesOnlyRequestGetsNoRowsButLaterUpdates() {
+            Request request = Quote(new RequestManager(), RequestDataType.UpdatesOnly, "ANZ.ASX");
+            int updates = 0;
+            request.DataUpdate += () => updates++;
+            request.Execute();
+            Assert.AreEqual(0, request.Output.DataRows.GetCount());
+            Assert.AreEqual(UpdateState.WaitingForUpdates, request.UpdateState);
+
+            DataServer.Publish("PricingQuoteExGet", "ANZ", "BidPrice", "28.46");
+            Assert.IsTrue(PumpUntil(() => updates == 1));
+            CollectionAssert.Contains((object[,])request.Output.UpdateRows.GetRowsAndRemove(-1), 28.46);
+            request.StopWatchingUpdates();
+        }
+
+        [TestMethod]
         public void SecondExecuteReturnsTheNextPage() {
             Request request = Quote(new RequestManager(), RequestDataType.HistoricalOnly, "BHP.ASX", "ANZ.ASX", "CBA.ASX", "NAB.ASX");
             request.Input.Header.Set("PageSizeMaximum", 3);
@@ -120,6 +135,21 @@ namespace Enterprise.Tests {
             request.Execute();
             Assert.AreNotEqual(firstKey, manager.ZalnoroSessionKey);
             Assert.AreEqual("BHP GROUP", request.Output.DataRows.Get("SecurityShortDescription"));
+        }
+
+        [TestMethod]
+        public void RequestAfterReLoginRestartsItsSession() {
+            RequestManager manager = new RequestManager();
+            Quote(manager, RequestDataType.HistoricalOnly, "BHP.ASX").Execute();
+            string firstKey = manager.ZalnoroSessionKey;
+
+            DfsZalnoro.Application.LogOff();
+            DfsZalnoro.Application.LogIn();
+            // The method's metadata is known, so the data request itself meets the old key and restarts.
+            Request request = Quote(manager, RequestDataType.HistoricalOnly, "CBA.ASX");
+            request.Execute();
+            Assert.AreNotEqual(firstKey, manager.ZalnoroSessionKey);
+            Assert.AreEqual("CBA", request.Output.DataRows.Get("SecurityCode"));
         }
     }
 }

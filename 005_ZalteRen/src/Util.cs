@@ -64,8 +64,12 @@ namespace ZalteRen
         }
 
         // Without this pump, a signal raised from a message or callback on this same thread could
-        // never arrive, and the loop would only end by timeout.
+        // never arrive, and the loop would only end by timeout. Under Mono DoEvents does not run the
+        // dispatcher queue (where a session restart is posted), so that queue is run as well.
         System.Windows.Forms.Application.DoEvents();
+        DispatcherFrame frame = new DispatcherFrame();
+        Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new Action(() => frame.Continue = false));
+        Dispatcher.PushFrame(frame);
 
         // Uses wall-clock time, so a system clock change during the wait lengthens or shortens the
         // timeout.

@@ -1,10 +1,12 @@
 // Stand-in for the terminal's data server: a small working replacement that answers from the method
 // table in Methods.xml (beside this assembly). Session starts issue keys that later requests are
-// checked against (an unknown key or desktop token gets error 25033); metadata comes from the table;
-// a data request returns the rows that match its parameters, paged by the header's page size; a
-// watched request gets an update whenever Publish changes one of its rows; a method in NotEntitled
-// is refused. Answers are delivered in order on the server's own thread, as SDO variants
-// (RequestVariant) or as SOAP (RequestSoap; DataServer.Soap.cs).
+// checked against (an unknown key or desktop token gets error 25033, a key issued before the last
+// log-in 25034); metadata comes from the table; a data request returns the rows that match its
+// parameters, paged by the header's page size from its bookmark or where the last page ended; a
+// watched request, or one for a method's updates form, gets an update whenever Publish changes one of
+// its rows; a method in NotEntitled is refused; a method with a Delay answers that many seconds late.
+// Answers are delivered in order on the server's own thread, as SDO variants (RequestVariant) or as
+// SOAP (RequestSoap; DataServer.Soap.cs).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -20,6 +22,7 @@ namespace DfsCmd
     {
         public const string DefaultServer = "local";
         public const int ErrorSessionKeyInvalid = 25033;
+        public const int ErrorTimestampOutOfIntegrityWindow = 25034;
         public const int ErrorInvalidMethod = 25001;
         public const int ErrorInvalidParameterValue = 25002;
         public const int ErrorNotEntitled = 25003;
@@ -32,7 +35,7 @@ namespace DfsCmd
         // Status code carried in the answer's status data.
         const int CodeDataReady = 0, CodeMorePagesFollow = 1, CodeGoingToWatch = 2, CodeWatching = 3;
         // Header field ids.
-        const ushort HdrSessionKey = 2755, HdrIdentity = 893, HdrPageSize = 1316, HdrWatch = 2020;
+        const ushort HdrSessionKey = 2755, HdrIdentity = 893, HdrPageSize = 1316, HdrWatch = 2020, HdrBookmark = 5281;
         const ushort F_FIELDNAME = 789, F_VALUE = 16;
 
         public enum MetaDataKind { Methods, Columns, Parameters }
@@ -56,6 +59,7 @@ namespace DfsCmd
         {
             public string Name, Description;
             public bool Updates, Hidden, Search;
+            public int Delay;
             public List<Parameter> Parameters = new List<Parameter>();
             public List<Column> Columns = new List<Column>();
             public List<Dictionary<string, string>> Rows = new List<Dictionary<string, string>>();
@@ -94,7 +98,8 @@ namespace DfsCmd
                     Description = (string)m.Attribute("Description") ?? "",
                     Updates = (bool?)m.Attribute("Updates") ?? false,
                     Hidden = (bool?)m.Attribute("Hidden") ?? false,
-                    Search = (bool?)m.Attribute("Search") ?? false
+                    Search = (bool?)m.Attribute("Search") ?? false,
+                    Delay = (int?)m.Attribute("Delay") ?? 0
                 };
                 foreach (XElement p in m.Elements("Parameter"))
                     method.Parameters.Add(new Parameter { Name = (string)p.Attribute("Name"), Type = (string)p.Attribute("Type") ?? "String", FieldId = (ushort)(int)p.Attribute("FieldId"), Match = (string)p.Attribute("Match") });
@@ -197,22 +202,28 @@ namespace DfsCmd
                         reply.Key(name, HdrIdentity, NewKey());
                     return;
                 case "ServiceSessionStart":
-                    if (!parameters.ContainsKey("ZALNOROSessionKey") || !IsValidKey(parameters["ZALNOROSessionKey"][0]))
+                    if (!parameters.ContainsKey("ZALNOROSessionKey") || KeyError(parameters["ZALNOROSessionKey"][0]) != 0)
                         reply.Error(ErrorSessionKeyInvalid, "The session key is invalid", name);
                     else
                         reply.Key(name, HdrSessionKey, NewKey());
                     return;
                 case "RequestTerminate":
-                    lock (s_lock) s_watches.Remove(reply.RequestId);
+                    lock (s_lock)
+                    {
+                        s_watches.Remove(reply.RequestId);
+                        s_cursors.Remove(reply.RequestId);
+                    }
                     reply.Terminated();
                     return;
                 case "ZalnoroSessionEnd":
                     return;
             }
             object key;
-            if (!(header.TryGetValue(HdrIdentity, out key) || header.TryGetValue(HdrSessionKey, out key)) || !IsValidKey(key as string))
+            if (!header.TryGetValue(HdrIdentity, out key)) header.TryGetValue(HdrSessionKey, out key);
+            int keyError = KeyError(key as string);
+            if (keyError != 0)
             {
-                reply.Error(ErrorSessionKeyInvalid, "The session key is invalid", name);
+                reply.Error(keyError, keyError == ErrorSessionKeyInvalid ? "The session key is invalid" : "The session key was issued before the last log-in", name);
                 return;
             }
             Method method = Find(name);
@@ -237,21 +248,34 @@ namespace DfsCmd
                 reply.Error(ErrorInvalidParameterValue, "No data for [" + badValue + "]", name);
                 return;
             }
+            // A method's updates form is watched by its nature and has no historical rows.
+            bool updatesOnly = method.Updates && !string.Equals(name, method.Name, StringComparison.OrdinalIgnoreCase);
             int start;
             lock (s_lock) if (!s_cursors.TryGetValue(reply.RequestId, out start)) start = 0;
+            object bookmark;
+            if (header.TryGetValue(HdrBookmark, out bookmark))
+            {
+                // The bookmark comes as column names and values, as the parameters do.
+                Dictionary<string, List<string>> values = ReadParameters(bookmark);
+                start = Math.Max(0, rows.FindIndex(r => r >= 0 && values.All(v => string.Equals(Cell(method.Rows[r], v.Key), v.Value[0], StringComparison.OrdinalIgnoreCase))));
+            }
             object pageSize;
             int size = header.TryGetValue(HdrPageSize, out pageSize) && pageSize is int && (int)pageSize > 0 ? (int)pageSize : int.MaxValue;
-            List<int> page = rows.Skip(start).Take(size).ToList();
-            bool more = start + page.Count < rows.Count;
+            List<int> page = updatesOnly ? new List<int>() : rows.Skip(start).Take(size).ToList();
+            bool more = start + page.Count < rows.Count && !updatesOnly;
             object watch;
-            bool watching = !more && method.Updates && header.TryGetValue(HdrWatch, out watch) && Convert.ToInt32(watch) != 0;
+            bool watching = updatesOnly || !more && method.Updates && header.TryGetValue(HdrWatch, out watch) && Convert.ToInt32(watch) != 0;
             lock (s_lock)
             {
                 if (more) s_cursors[reply.RequestId] = start + page.Count;
                 else s_cursors.Remove(reply.RequestId);
                 if (watching) s_watches[reply.RequestId] = new Watch { Reply = reply, Method = method, Rows = rows };
             }
-            reply.Rows(name, method, page, more ? CodeMorePagesFollow : watching ? CodeGoingToWatch : CodeDataReady, more ? rows[start + page.Count] : -1);
+            Action answer = () => reply.Rows(name, method, page, more ? CodeMorePagesFollow : watching ? CodeGoingToWatch : CodeDataReady, more ? rows[start + page.Count] : -1);
+            if (method.Delay > 0)
+                System.Threading.Tasks.Task.Delay(method.Delay * 1000).ContinueWith(t => Post(answer));
+            else
+                answer();
         }
 
         /// <summary>How an answer goes back: as the SDO variants of RequestVariant, or as SOAP.</summary>
@@ -348,11 +372,16 @@ namespace DfsCmd
             return key;
         }
 
-        /// <summary>A key is valid while the desktop token that it was issued under is current.</summary>
-        static bool IsValidKey(string key)
+        /// <summary>
+        /// 0 for a key issued under the current desktop token, 25034 for one issued before the last
+        /// log-in, 25033 for an unknown key.
+        /// </summary>
+        static int KeyError(string key)
         {
             string token;
-            lock (s_lock) return key != null && s_sessionKeyToToken.TryGetValue(key, out token) && token != null && token == DfsZalnoro.Application.Token;
+            lock (s_lock)
+                if (key == null || !s_sessionKeyToToken.TryGetValue(key, out token)) return ErrorSessionKeyInvalid;
+            return token != null && token == DfsZalnoro.Application.Token ? 0 : ErrorTimestampOutOfIntegrityWindow;
         }
 
         static object[] Answer(object sdo)

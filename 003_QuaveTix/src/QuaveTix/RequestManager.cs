@@ -12,7 +12,9 @@ namespace QuaveTix
   /// <summary>
   /// The service's request engine. Calls become work items that one worker thread hands to the
   /// terminal's data objects; their answers come back as work items too. A call waits for its
-  /// answer up to the request time-out. A SOAP method is kept as a SoapRequest under its RequestID:
+  /// answer up to the request time-out, or a SOAP data call up to the no-data block time, after which
+  /// it answers the method's empty data and the data waits for the next call with the same
+  /// RequestID. A SOAP method is kept as a SoapRequest under its RequestID:
   /// a watched method's updates are queued there and handed out when its updates method is called,
   /// or its empty update answer after the no-update block time. Requests idle past their life span
   /// expire; Exit ends them all.
@@ -24,6 +26,7 @@ namespace QuaveTix
     private readonly string _url;
     private readonly int _idleRequestLifeSpan;
     private readonly int _requestTimeOut;
+    private readonly int _noDataBlockTime;
     private readonly int _noUpdateBlockTime;
     private readonly bool _mergeUpdates;
     private readonly bool _consolidateUpdates;
@@ -42,6 +45,7 @@ namespace QuaveTix
       _url = url;
       _idleRequestLifeSpan = idleRequestLifeSpan;
       _requestTimeOut = requestTimeOut;
+      _noDataBlockTime = noDataBlockTime;
       _noUpdateBlockTime = noUpdateBlockTime;
       _mergeUpdates = mergeUpdates;
       _consolidateUpdates = consolidateUpdates;
@@ -95,13 +99,25 @@ namespace QuaveTix
 
       if (request.Updates && method == request.UpdateMethod)
       {
-        isError = request.IsUpdateError;
-        output = ZalnoroDesktopWebService.GenerateStreamResponse(isError ? request.UpdateErrorResponse : TakeUpdates(request));
+        string updates = request.IsUpdateError ? request.UpdateErrorResponse : TakeUpdates(request);
+        isError = request.IsUpdateError || _exit;
+        output = ZalnoroDesktopWebService.GenerateStreamResponse(updates);
         return;
       }
 
-      request.Status = RequestStatus.DataPending;
-      WorkItem item = Call(WorkItemType.RequestSoap, requestId, null, method, soap, request);
+      WorkItem item;
+      if (request.WorkItem != null && !request.WorkItem.WaitForResponse)
+      {
+        // An earlier call had the empty data answer: this one takes the data that came since.
+        item = request.QueuedData.Dequeue(_noDataBlockTime * 1000);
+        if (item != null) request.WorkItem = null;
+        else item = new WorkItem { Status = RequestStatus.DataPending, Output = request.EmptyDataResponse };
+      }
+      else
+      {
+        request.Status = RequestStatus.DataPending;
+        item = Call(WorkItemType.RequestSoap, requestId, null, method, soap, request);
+      }
       request.Status = item.Status;
       isError = item.IsError;
       output = ZalnoroDesktopWebService.GenerateStreamResponse(item.Output);
@@ -153,12 +169,27 @@ namespace QuaveTix
       if (request != null)
       {
         request.WorkItem = item;
+        item.BlockWaitingForData = request.QueuedData != null;
+        item.BlockingTime = _noDataBlockTime;
       }
       _workItems.Enqueue(item);
-      if (!answered.WaitOne(TimeSpan.FromSeconds(_requestTimeOut)))
+      if (!answered.WaitOne(TimeSpan.FromSeconds(item.BlockWaitingForData ? item.BlockingTime : _requestTimeOut)))
       {
-        lock (_pending) _pending.Remove(item.Identifier);
-        Answer(item, RequestStatus.Idle, SoapFault("The request timed out after " + _requestTimeOut + " seconds"), true);
+        lock (_pending)
+        {
+          if (answered.WaitOne(0))
+          {
+            return item;
+          }
+          if (item.BlockWaitingForData)
+          {
+            // The answer, when it comes, waits in the request's QueuedData.
+            item.WaitForResponse = false;
+            return new WorkItem { Status = RequestStatus.DataPending, Output = request.EmptyDataResponse };
+          }
+          _pending.Remove(item.Identifier);
+          Answer(item, RequestStatus.Idle, SoapFault("The request timed out after " + _requestTimeOut + " seconds"), true);
+        }
       }
       return item;
     }
@@ -210,8 +241,15 @@ namespace QuaveTix
           {
             if (!_pending.TryGetValue(item.Identifier, out pending)) break;
             _pending.Remove(item.Identifier);
+            if (pending.WaitForResponse)
+            {
+              Answer(pending, item.Status, item.Output, item.IsError);
+              break;
+            }
           }
-          Answer(pending, item.Status, item.Output, item.IsError);
+          SoapRequest late;
+          lock (_requests) _requests.TryGetValue(item.Identifier, out late);
+          if (late != null) late.QueuedData.Enqueue(item);
           break;
         case WorkItemType.Update:
           SoapRequest watched;
@@ -243,6 +281,10 @@ namespace QuaveTix
         if (updates != null && updates.Length > 0 && updates[0] != null)
         {
           return _mergeUpdates ? MergeUpdates(updates) : updates[0];
+        }
+        if (_exit)
+        {
+          return SoapFault("The service has stopped");
         }
         if (DateTime.Now >= until)
         {
@@ -278,14 +320,11 @@ namespace QuaveTix
       }
     }
 
-    /// <summary>Ends the data object's side of a watched method.</summary>
+    /// <summary>Ends the data object's side of a method: its watch and its paging.</summary>
     private static void Terminate(string requestId, SoapRequest request)
     {
-      if (request.Updates)
-      {
-        XElement terminate = new XElement(SoapNamespace + "Envelope", new XElement(SoapNamespace + "Body", new XElement("RequestTerminate")));
-        request.DataObject.RequestSoap(requestId, terminate.ToString());
-      }
+      XElement terminate = new XElement(SoapNamespace + "Envelope", new XElement(SoapNamespace + "Body", new XElement("RequestTerminate")));
+      request.DataObject.RequestSoap(requestId, terminate.ToString());
       request.Status = RequestStatus.Terminated;
     }
 

@@ -159,15 +159,16 @@ namespace QuaveTix
       error = "";
       try
       {
+        // The calls still waiting are answered before the host closes.
+        if (ZalnoroDesktopWebService.RequestManager != null)
+        {
+          ZalnoroDesktopWebService.RequestManager.Exit();
+        }
+
         if (_host != null)
         {
           _host.Close();
           ((IDisposable)_host).Dispose();
-        }
-
-        if (ZalnoroDesktopWebService.RequestManager != null)
-        {
-          ZalnoroDesktopWebService.RequestManager.Exit();
         }
 
         return true;
