@@ -1,10 +1,17 @@
 namespace WPF.Cmd.SecuritySearch
 {
     using System;
+    using System.Windows.Data;
     using ZALNORO.Client.Core.Cmd.Managed;
     using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
+    using WPF.Cmd.SecuritySearch.CountryFilter;
+    using WPF.Cmd.SecuritySearch.ExchangeFilter;
     using WPF.Cmd.SecuritySearch.SearchHistory;
     using WPF.Cmd.SecuritySearch.SecondaryFilter;
+    using WPF.Cmd.SecuritySearch.SecondaryFilter.ClassificationFilter;
+    using WPF.Cmd.SecuritySearch.SecondaryFilter.CurrencyFilter;
+    using WPF.Cmd.SecuritySearch.SectypeFilter;
+    using WPF.Cmd.SecuritySearch.WatchlistSearch;
     using WPF.Common;
     using WPF.Controls;
 
@@ -28,6 +35,18 @@ namespace WPF.Cmd.SecuritySearch
             this.view.DataContext = new SecuritySearchFilterViewModel();
             this.view.SearchHistoryView.DataContext = new SearchHistoryViewModel();
             this.view.SecFilterView.DataContext = new SecondaryFilterViewModel();
+            this.view.WlSearchView.DataContext = new WatchlistSearchViewModel();
+            this.view.ExchangeCombo.DataContext = new ExchangeFilterViewModel();
+            this.view.SecFilterView.CurrencyCombo.DataContext = new CurrencyFilterViewModel();
+            this.view.SecFilterView.ClassificationCombo.DataContext = new ClassificationFilterViewModel();
+            // The security type and country combos show their view model's list through the
+            // view's filtered collection views.
+            SectypeViewModel secTypes = new SectypeViewModel();
+            CountryFilterViewModel countries = new CountryFilterViewModel();
+            this.view.SecTypeCombo.DataContext = secTypes;
+            this.view.CountryCombo.DataContext = countries;
+            ((CollectionViewSource)this.view.Resources["SecuritySearchSecTypes"]).Source = secTypes.SectypeCollection;
+            ((CollectionViewSource)this.view.Resources["SecuritySearchCountries"]).Source = countries.CountryCollection;
             this.Content = this.view;
 
             // dependency injection

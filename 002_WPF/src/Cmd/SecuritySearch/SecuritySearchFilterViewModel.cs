@@ -638,6 +638,8 @@ namespace WPF.Cmd.SecuritySearch
         #endregion
         public void PostInjection()
         {
+            // The view binds through FilterProperties, which is injected after its bindings are read.
+            RaisePropertyChanged("FilterProperties");
             // The hook-up needs FilterProperties, so it is done after injection and not in the
             // constructor.
             FilterProperties.PropertyChanged += (sender, e) =>

@@ -10,7 +10,9 @@ namespace WPF.Cmd.Watchlist
         public WatchlistSortViewComponent()
         {
             // Hosts the sort indicator view as this component's content.
-            Content = new WatchlistSortView();
+            WatchlistSortView view = new WatchlistSortView();
+            view.DataContext = new WatchlistSortViewModel();
+            Content = view;
         }
     }
 }

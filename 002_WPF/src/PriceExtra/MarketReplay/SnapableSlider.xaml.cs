@@ -22,6 +22,11 @@ namespace WPF.PriceExtra.MarketReplay
         // We are the datarange and additionally we need to know the ranges set !
         private DateTime m_dtStart;
         private DateTime m_dtEnd;
+
+        public SnapableSlider()
+        {
+            InitializeComponent();
+        }
         
         #region Methods...
         

@@ -32,6 +32,7 @@ namespace WPF.SecInfo.CompanyFinancials
             viewmodel = new CompanyFinancialsFilterViewModel();
             view = new CompanyFinancialsFilterView();
             view.DataContext = viewmodel;
+            view.Currency.DataContext = new WPF.Controls.Currency.CurrencyComboViewModel();
             // Passes view size changes up so the host can re-lay out the component after expand or
             // collapse.
             view.SizeChanged += (s, e) =>

@@ -19,6 +19,7 @@ namespace WPF.SecInfo.ConsensusEstimates
         public ConsensusEstimatesFilterComponent()
         {
             view = new ConsensusEstimatesFilterView();
+            view.Currency.DataContext = new CurrencyControl.CurrencyComboViewModel();
             Content = view;
         }
 
