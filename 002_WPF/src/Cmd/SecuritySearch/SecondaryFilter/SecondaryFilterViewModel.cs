@@ -417,6 +417,8 @@ namespace WPF.Cmd.SecuritySearch.SecondaryFilter
         /// </summary>
         void IInjectEvents.PostInjection()
         {
+            // The view binds through FilterProperties, which is injected after its bindings are read.
+            RaisePropertyChanged("FilterProperties");
             FilterProperties.PropertyChanged += FilterProperties_PropertyChanged;
             FilterProperties.SelectedCurrency.CollectionChanged += (sender, e) =>
             {
