@@ -100,8 +100,9 @@ namespace QuaveTix
       if (request.Updates && method == request.UpdateMethod)
       {
         string updates = request.IsUpdateError ? request.UpdateErrorResponse : TakeUpdates(request);
-        isError = request.IsUpdateError || _exit;
-        output = ZalnoroDesktopWebService.GenerateStreamResponse(updates);
+        // No answer: the service stopped while the call waited.
+        isError = request.IsUpdateError || updates == null;
+        output = ZalnoroDesktopWebService.GenerateStreamResponse(updates ?? SoapFault("The service has stopped"));
         return;
       }
 
@@ -270,7 +271,7 @@ namespace QuaveTix
 
     /// <summary>
     /// The queued updates, merged into one answer or one at a time as the settings say; the empty
-    /// update answer when none comes within the no-update block time.
+    /// update answer when none comes within the no-update block time; null once the service stops.
     /// </summary>
     private string TakeUpdates(SoapRequest request)
     {
@@ -284,7 +285,7 @@ namespace QuaveTix
         }
         if (_exit)
         {
-          return SoapFault("The service has stopped");
+          return null;
         }
         if (DateTime.Now >= until)
         {
