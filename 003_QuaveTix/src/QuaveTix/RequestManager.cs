@@ -112,13 +112,14 @@ namespace QuaveTix
         // An earlier call had the empty data answer: this one takes the data that came since.
         item = request.QueuedData.Dequeue(_noDataBlockTime * 1000);
         if (item != null) request.WorkItem = null;
-        else item = new WorkItem { Status = RequestStatus.DataPending, Output = request.EmptyDataResponse };
       }
       else
       {
         request.Status = RequestStatus.DataPending;
         item = Call(WorkItemType.RequestSoap, requestId, null, method, soap, request);
       }
+      // No data within the no-data block time: the method's empty data answer.
+      item = item ?? new WorkItem { Status = RequestStatus.DataPending, Output = request.EmptyDataResponse };
       request.Status = item.Status;
       isError = item.IsError;
       output = ZalnoroDesktopWebService.GenerateStreamResponse(item.Output);
@@ -162,7 +163,10 @@ namespace QuaveTix
       return dataObject;
     }
 
-    /// <summary>Queues the item for the worker and waits for its answer up to the request time-out.</summary>
+    /// <summary>
+    /// Queues the item for the worker and waits for its answer up to the request time-out; null when
+    /// a SOAP data call's answer is left, after the no-data block time, for the next call.
+    /// </summary>
     private WorkItem Call(WorkItemType type, string identifier, Credentials credentials, string method = null, string input = null, SoapRequest request = null)
     {
       ManualResetEvent answered = new ManualResetEvent(false);
@@ -186,7 +190,7 @@ namespace QuaveTix
           {
             // The answer, when it comes, waits in the request's QueuedData.
             item.WaitForResponse = false;
-            return new WorkItem { Status = RequestStatus.DataPending, Output = request.EmptyDataResponse };
+            return null;
           }
           _pending.Remove(item.Identifier);
           Answer(item, RequestStatus.Idle, SoapFault("The request timed out after " + _requestTimeOut + " seconds"), true);
