@@ -123,9 +123,9 @@ namespace DfsCmd
         /// </summary>
         public static void Publish(string method, string key, string column, string value)
         {
+            Method m = Methods[method];
             Post(() =>
             {
-                Method m = Methods[method];
                 Column keyColumn = m.Columns.First(c => c.Key > 0);
                 int row = m.Rows.FindIndex(r => string.Equals(Cell(r, keyColumn.Name), key, StringComparison.OrdinalIgnoreCase));
                 if (row < 0) return;

@@ -287,7 +287,7 @@ namespace TelnoTo
 		public bool InitialiseWatchListColumns(int topicId, Array request, RtdServerMethod method, bool serviceAcquired = false)
 		{
 			// The WatchList columns are empty until first use. They are filled once from the API,
-			// and that resets existing proxies.
+			// and then every existing proxy is reconnected.
 			if (method != null && method.GetColumnCount() == 0 && method.Name == "WatchList")
 			{
 				if (serviceAcquired || AcquireService())
