@@ -3,12 +3,14 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
+using System.Windows.Data;
 
 
 using WPF.Common;
 
 
 using ZALNORO.Client.Core.Cmd.Managed;
+using ZALNORO.Client.Core.Cmd.Managed.FieldsAndTopics;
 
 using System.Security;
 
@@ -50,6 +52,20 @@ namespace WPF.SecInfo.SecurityInfo
             m_detailTabControl.Visibility = System.Windows.Visibility.Hidden;
 
             m_showTodayButton.Visibility = System.Windows.Visibility.Collapsed;
+
+            // The detail charts and the grid show each venue's row for the selected date.
+            DataSeries marketShare = MultiChart.CreateSeries(RenderAs.Pie, "AxisXLabel", SdoField.FieldInstrumentCodeDescription, SdoField.FieldInstrumentCodeSplitVolumePercentage);
+            DataSeries averageTradeSize = MultiChart.CreateSeries(RenderAs.Column, "AxisXLabel", SdoField.FieldInstrumentCodeDescription, SdoField.FieldVwapPrice);
+            marketShare.SetBinding(DataSeries.DataSourceProperty, new Binding());
+            averageTradeSize.SetBinding(DataSeries.DataSourceProperty, new Binding());
+            m_marketSharePerVenueChart.Series.Add(marketShare);
+            m_averageTradeSizeChart.Series.Add(averageTradeSize);
+            foreach (SdoField field in new[] { SdoField.FieldInstrumentCodeDescription, SdoField.FieldU32SaleValue, SdoField.FieldU32SaleVolume,
+                SdoField.FieldAggregatedSaleTrades, SdoField.FieldVwapPrice, SdoField.FieldU32OffMarketSaleValue, SdoField.FieldMarketValueShareRate,
+                SdoField.FieldInstrumentCodeSplitVolumePercentage })
+            {
+                m_grid.Columns.Add(new DataGridTextColumn { Header = field.ToString().Substring(5), Binding = new Binding("[" + (ushort)field + "]") });
+            }
         }
 
         public override bool OnData(SDO sdo, int? nRequestID)
