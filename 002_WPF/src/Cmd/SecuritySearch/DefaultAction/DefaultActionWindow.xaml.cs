@@ -32,7 +32,7 @@ namespace WPF.Cmd.SecuritySearch.DefaultAction
         {
             // DialogResult becomes true only when the chosen action differs from the one passed
             // in; saving the same action closes with a false result.
-            if (_actionNames[comboBoxAction.SelectedIndex] != selectedDA)
+            if (comboBoxAction.SelectedIndex >= 0 && _actionNames[comboBoxAction.SelectedIndex] != selectedDA)
             {
                 selectedDA = _actionNames[comboBoxAction.SelectedIndex];
                 this.DialogResult = true;
