@@ -252,8 +252,10 @@ namespace WPF.Cmd.SecuritySearch.SecondaryFilter
 
         public void StopAnimations()
         {
-            _expandFilterStory.Stop();
-            _collapseFilterStory.Stop();
+            if (_expandFilterStory != null)
+                _expandFilterStory.Stop();
+            if (_collapseFilterStory != null)
+                _collapseFilterStory.Stop();
         }
     }
 }
