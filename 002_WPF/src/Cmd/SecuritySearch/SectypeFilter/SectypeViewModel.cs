@@ -78,6 +78,7 @@ namespace WPF.Cmd.SecuritySearch.SectypeFilter
             if ((Topics)sdo.Topic == Topics.SECTYPEGROUP_GET_TYPES) //securitysearch / underlying
             {
                 SectypeCollection.Clear();
+                SystemWlCatGetTypeAdded = false;
 
                 for (int idx = 0; idx < sdo.GetRowCount(Field.SECTYPE_GROUP_DESC); ++idx)
                 {
@@ -96,7 +97,7 @@ namespace WPF.Cmd.SecuritySearch.SectypeFilter
                 {
                     SystemWlCatGetTypeAdded = true;
 
-                    for (int idx = 0; idx < sdo.GetRowCount(Field.SECTYPE_GROUP_DESC); ++idx)
+                    for (int idx = 0; idx < sdo.GetRowCount(Field.SUB_CODE); ++idx)
                     {
                         string desc = SdoHelper.Query<string>(sdo, Field.SUB_CODE, idx); // desc
 
