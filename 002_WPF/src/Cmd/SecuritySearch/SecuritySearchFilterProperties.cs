@@ -423,13 +423,17 @@ namespace WPF.Cmd.SecuritySearch
 
 
         /// <summary>
-        /// True when the first value is below the second. double.Parse throws on text it cannot
-        /// read, so callers pass only non-blank text.
+        /// True when the first value is below the second. Text that does not parse as a number
+        /// gives false.
         /// </summary>
         bool CompareFloatText(String floatText1, String floatText2)
         {
-            double value1 = double.Parse(floatText1);
-            double value2 = double.Parse(floatText2);
+            double value1;
+            double value2;
+            if (!double.TryParse(floatText1, out value1) || !double.TryParse(floatText2, out value2))
+            {
+                return false;
+            }
 
             return value1 < value2;
         }
@@ -503,7 +507,7 @@ namespace WPF.Cmd.SecuritySearch
                         {
 
                             // Blank on either side means no bound, so no error. Non-blank text
-                            // that is not a number reaches double.Parse unchecked.
+                            // that is not a number is treated as no bound as well.
                             if (!string.IsNullOrWhiteSpace(IsToStrikePriceText) && !string.IsNullOrWhiteSpace(IsFromStrikePriceText) && CompareFloatText(IsToStrikePriceText, IsFromStrikePriceText))
                             {
                                 result = "Max is less than Min.";
