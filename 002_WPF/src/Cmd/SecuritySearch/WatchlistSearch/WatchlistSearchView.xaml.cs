@@ -205,7 +205,7 @@ namespace WPF.Cmd.SecuritySearch.WatchlistSearch
             else
                 this.ObservableChildren.Add(node);
 
-            this.ObservableChildren.Last<WLSearchTreeNodeViewModel>().IsMatch = isExpand;
+            node.IsMatch = isExpand;
             return node;
         }
 
