@@ -386,7 +386,7 @@ namespace WPF.Cmd.Watchlist
                 if (!SaveOnModify(tab))
                     return;
             int nTabIndex = WatchlistTabs.IndexOf(tab);
-            IsNewOrCloseTab = true;
+            IsNewOrCloseTab = tab.Equals(WatchlistTabs.SelectedTab);
             if (nTabIndex >= 0)
                 WatchlistTabs.Delete(nTabIndex);
         }
