@@ -201,11 +201,11 @@ namespace WPF.Cmd.Watchlist
         {
             if (tabIndex >= 0 && tabIndex < Count)
             {
-                // Selection moves to the tab on the left before removal; deleting the selected
-                // first tab leaves SelectedTab on a removed tab.
-                if (this[tabIndex] == selectedTab && tabIndex > 0)
+                // Selection moves to the tab on the left before removal, or to the tab on the
+                // right when the selected tab is the first one.
+                if (this[tabIndex] == selectedTab)
                 {
-                    SelectedTab = this[tabIndex - 1];
+                    SelectedTab = tabIndex > 0 ? this[tabIndex - 1] : (Count > 1 ? this[1] : null);
                 }
                 RemoveAt(tabIndex);
                 NotifyTabUpdated();
@@ -219,6 +219,7 @@ namespace WPF.Cmd.Watchlist
             {
                 // The list is copied first because removing items while enumerating the collection
                 // itself would throw.
+                SelectedTab = this[tabIndex];
                 foreach(var t in this.Where(t => t != this[tabIndex]).ToList())
                 {
                     Remove(t);
@@ -236,7 +237,7 @@ namespace WPF.Cmd.Watchlist
 
             int rowCount = data.GetRowCount(sdoTabCodeIndex);
             // An empty message leaves the existing tabs untouched; any rows replace them all, and
-            // SelectedTab keeps pointing at a tab that is no longer in the list.
+            // the first loaded tab becomes selected.
             if (rowCount > 0)
             {
                 Clear();
@@ -278,6 +279,7 @@ namespace WPF.Cmd.Watchlist
 
                     Add(t);
                 }
+                SelectedTab = this[0];
             }
         }
 
