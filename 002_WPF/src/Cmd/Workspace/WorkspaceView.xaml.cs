@@ -58,6 +58,39 @@ namespace WPF.Cmd.Workspace
                 }
             };
             this.Loaded += (s, e) =>  SubscribeOpenModeChanged();
+            this.Unloaded += (s, e) => UnsubscribeOpenModeChanged();
+        }
+
+        private WorkspaceViewModel subscribedViewModel;
+
+        private void WorkspaceList_SelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (this.WorkspaceSelectionChangedCommand.CanExecute(null))
+            {
+                this.WorkspaceSelectionChangedCommand.Execute(null);
+            }
+        }
+
+        private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if(e.PropertyName == "Workspaces")
+            {
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
+                {
+                    // Each list reload resets selection to the first workspace so the
+                    // header and preview always show one.
+                    WorkspaceGrid.WorkspaceList.SelectedIndex = 0;
+                }));
+            }
+        }
+
+        private void UnsubscribeOpenModeChanged()
+        {
+            if (WorkspaceGrid.WorkspaceList != null)
+            {
+                WorkspaceGrid.WorkspaceList.SelectionChanged -= WorkspaceList_SelectionChanged;
+            }
+            UnsubscribeViewModel();
         }
 
         private void SubscribeOpenModeChanged()
@@ -69,33 +102,30 @@ namespace WPF.Cmd.Workspace
                 {
                     // Attached after a Render dispatch because the list inside the grid view is
                     // not ready during Loaded.
-                    WorkspaceGrid.WorkspaceList.SelectionChanged += (s, e) => 
-                    {
-                        if (this.WorkspaceSelectionChangedCommand.CanExecute(null))
-                        {
-                            this.WorkspaceSelectionChangedCommand.Execute(null);
-                        }
-                    };
+                    WorkspaceGrid.WorkspaceList.SelectionChanged -= WorkspaceList_SelectionChanged;
+                    WorkspaceGrid.WorkspaceList.SelectionChanged += WorkspaceList_SelectionChanged;
                 }));
 
-                viewModel.PropertyChanged += (s, e) =>
-                {
-                    if(e.PropertyName == "Workspaces")
-                    {
-                        this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
-                        {
-                            // Each list reload resets selection to the first workspace so the
-                            // header and preview always show one.
-                            WorkspaceGrid.WorkspaceList.SelectedIndex = 0;
-                        }));
-                    }
-                };
+                UnsubscribeViewModel();
+                subscribedViewModel = viewModel;
+                viewModel.PropertyChanged += ViewModel_PropertyChanged;
 
                 viewModel.LoadPreview += LoadItems;
                 viewModel.GetEditingMode += GetEditingMode;
 
             }
             this.MoveFocus(new TraversalRequest(FocusNavigationDirection.Next));
+        }
+
+        private void UnsubscribeViewModel()
+        {
+            if (subscribedViewModel != null)
+            {
+                subscribedViewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                subscribedViewModel.LoadPreview -= LoadItems;
+                subscribedViewModel.GetEditingMode -= GetEditingMode;
+                subscribedViewModel = null;
+            }
         }
 
         private void LoadItems(SDO sdoWorkspace)
