@@ -44,7 +44,7 @@ namespace WPF.Common
                     }
                 }
 
-                var linearGradientBrush = new LinearGradientBrush { StartPoint = new Point(0, 0), EndPoint = new Point(1, 1) };
+                var linearGradientBrush = new LinearGradientBrush { StartPoint = new Point(0, 0), EndPoint = new Point(1, 0) };
                 linearGradientBrush.GradientStops.Add(new GradientStop { Color = Colors.Black, Offset = 0 });
                 linearGradientBrush.GradientStops.Add(new GradientStop { Color = Colors.Black, Offset = traceOfStops });
                 linearGradientBrush.GradientStops.Add(new GradientStop
