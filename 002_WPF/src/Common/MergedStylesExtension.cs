@@ -30,16 +30,14 @@ namespace WPF.Common
         }
 
         /// <summary>
-        /// Applies the BasedOn chain of mergeStyle from nearest parent to root, then mergeStyle
+        /// Applies the BasedOn chain of mergeStyle from root to nearest parent, then mergeStyle
         /// itself last.
         /// </summary>
         public static void MergeWithStyle(Style style, Style mergeStyle)
         {
-            Style currentBasedOnStyle = mergeStyle;
-            while (currentBasedOnStyle.BasedOn != null)
+            if (mergeStyle.BasedOn != null)
             {
-                MergeStyleElements(style, currentBasedOnStyle.BasedOn);
-                currentBasedOnStyle = currentBasedOnStyle.BasedOn;
+                MergeWithStyle(style, mergeStyle.BasedOn);
             }
 
             MergeStyleElements(style, mergeStyle);
