@@ -150,14 +150,29 @@ namespace WPF.Common
 		}
 
 		/// <summary>
-		/// The maps are cleared so a reload re-registers data contexts. The delegate chains are not
-		/// cleared, so a second Loaded adds every handler again.
+		/// The maps and delegate chains are cleared, and earlier event hooks removed, so a reload
+		/// re-registers data contexts once.
 		/// </summary>
 		private void ZalnoroComponent_Loaded (object sender, RoutedEventArgs e)
 		{
+			foreach (object dc in mapDataContextToRequestData.Keys) {
+				if (dc is IComponentRequestSdo)
+					(dc as IComponentRequestSdo).RequestDataSdo -= RequestDataSDO;
+				if (dc is ICmdMessage)
+					(dc as ICmdMessage).CmdMessage -= CmdMessage;
+			}
+			OnDataDelegate = null;
+			OnRequestDelegate = null;
+			OnClearDelegate = null;
+			OnSaveControlArgsDelegate = null;
+			OnSaveFormatDelegate = null;
+			OnLoadFormatDelegate = null;
+			OnLoadArgsDelegate = null;
+			OnCloseDelegate = null;
+			OnWindowsMsgDelegate = null;
 			mapDataContextToComponentMethod.Clear ();
 			mapDataContextToRequestData.Clear ();
-			if(Content != null)
+			if(Content is DependencyObject)
 				WalkVisualTree (Content as DependencyObject, RegisterZalnoroComponent);
 		}
 
