@@ -181,16 +181,19 @@ namespace WPF.Controls
 
         private void AutoCompleteTextBox_Loaded(object sender, RoutedEventArgs e)
         {
-            // Loaded can fire again after an Unloaded, so every subscription below is added once
-            // per load.
+            // Loaded can fire again after an Unloaded, so each handler below is removed first, or
+            // on Unloaded, and is attached once.
             this.AutoTextBox = this.Template.FindName("AutoTextBox", this) as System.Windows.Controls.TextBox;
             if (AutoTextBox != null)
             {
                 this.AutoTextBox.AutoWordSelection = false;
+                this.AutoTextBox.TextChanged -= new TextChangedEventHandler(textBox_TextChanged);
                 this.AutoTextBox.TextChanged += new TextChangedEventHandler(textBox_TextChanged);
                 this.AutoTextBox.MaxLength = this.MaxLength;
+                this.AutoTextBox.PreviewKeyDown -= new KeyEventHandler(TextBox_PreviewKeyDown);
                 this.AutoTextBox.PreviewKeyDown += new KeyEventHandler(TextBox_PreviewKeyDown);
             }
+            this.DropDownClosed -= new EventHandler(AutoCompleteTextBox_DropDownClosed);
             this.DropDownClosed += new EventHandler(AutoCompleteTextBox_DropDownClosed);
 
             // add value changed event 
@@ -326,7 +329,7 @@ namespace WPF.Controls
                 this.IsDropDownOpen = ((this.Items != null) && (this.Items.Count > 0));
 
                 //if Auto complete is enabled and there are any possible matches found
-                if ((this.Items.Count > 0) && (this.AutoTextBox.SelectionLength <= 0) && !DisableAutoComplete)
+                if ((this.Items.Count > 0) && (this.AutoTextBox != null) && (this.AutoTextBox.SelectionLength <= 0) && !DisableAutoComplete)
                 {
                     string strFirstMatch = this.Items[0].ToString(); //sets the first result as a string for nostalgic purposes.
                     AutoCompleteText(strFirstMatch);
