@@ -99,10 +99,9 @@ namespace WPF.Controls
             var c = source as ComboWithCheckboxes;
             if (c != null)
             {
-                // A direct cast, so a value that is neither null nor IEnumerable throws
-                // InvalidCastException here.
-                c.OnItemsSourceChanged((IEnumerable)(e.OldValue),
-                                       (IEnumerable)(e.NewValue));
+                // A value that is neither null nor IEnumerable is passed on as null.
+                c.OnItemsSourceChanged(e.OldValue as IEnumerable,
+                                       e.NewValue as IEnumerable);
             }
         }
 
@@ -131,6 +130,7 @@ namespace WPF.Controls
                      newValueINotifyCollectionChanged_CollectionChanged
                  );
             }
+            this.SetText();
         }
 
         /// <summary>
