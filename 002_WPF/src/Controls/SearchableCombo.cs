@@ -169,6 +169,7 @@ namespace WPF.Controls
 		/// </summary>
 		private void SearchableCombo_Loaded(object sender, RoutedEventArgs e)
 		{
+			this.Loaded -= SearchableCombo_Loaded;
 			SearchTextBox.TextChanged += SearchTextBox_TextChanged;
 			SearchableComboBox.GotFocus += delegate(object s, RoutedEventArgs ee)
 			{
