@@ -122,6 +122,7 @@ namespace WPF.Controls
 		private void SourceChangedEventHandler(object sender, SourceChangedEventArgs e)
 		{
 			ParentScrollViewer = FindParentScrollViewer();
+			_presentationSource = null;
 
 			// The window is only moved back when the element leaves its source and the saved
 			// parent window still exists.
