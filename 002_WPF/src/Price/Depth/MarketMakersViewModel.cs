@@ -217,7 +217,7 @@ namespace WPF.Price.Depth
 
                             // After a right-hand removal, the left column may be two larger, so
                             // its last name moves right.
-                            if (Group1Brokers.Count > Group2Brokers.Count)
+                            if (Group1Brokers.Count > Group2Brokers.Count + 1)
                             {
                                 MoveLastBrokerFromLeftToRight();
                             }
