@@ -131,10 +131,10 @@ namespace WPF.Price.Depth
                         CmdMessage?.Invoke(sdoNotifyDepth, sdoResizeDepthResult);
                     }
                     // When nothing was sent, the reply stays empty and the query falls back to
-                    // false, so the new width stands. The reverted field is written directly, so
-                    // no change notification is raised.
+                    // false, so the new width stands. The revert raises a change notification so
+                    // the view shows the restored width.
                     if (SdoHelper.Query<bool>(sdoResizeDepthResult, FieldsAndTopics.SdoField.FIELD_DEPTH_CALC_OFFSET, 0, false))
-                        _DepthStackSplitter = prev;
+                        SetField<GridLength>(ref _DepthStackSplitter, prev);
                 }
             }
         }
