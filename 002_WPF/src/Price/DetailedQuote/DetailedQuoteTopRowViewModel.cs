@@ -242,12 +242,16 @@ namespace WPF.Price.DetailedQuote {
         if (!stopAlertBlinking)
         {
             AlertDispatchTimer.Stop();
-            // A handler is added on each call and never removed, so the same StopAlertBlinking
-            // handler builds up on the timer's Tick.
+            // The handler is removed first, so each alert leaves one StopAlertBlinking on Tick.
+            AlertDispatchTimer.Tick -= StopAlertBlinking;
             AlertDispatchTimer.Tick += StopAlertBlinking;
             // Stopping and starting again restarts the full 30 seconds for each new alert.
             AlertDispatchTimer.Interval = new TimeSpan(0, 0, 30);
             AlertDispatchTimer.Start();
+        }
+        else
+        {
+            AlertDispatchTimer.Stop();
         }
         // The colour changes only when exactly three components are given. Otherwise the earlier
         // colour is kept.
@@ -259,6 +263,7 @@ namespace WPF.Price.DetailedQuote {
 
     private void StopAlertBlinking(object sender, EventArgs e)
     {
+        AlertDispatchTimer.Stop();
         AlertBlink = false;
     }
 
@@ -449,9 +454,9 @@ namespace WPF.Price.DetailedQuote {
         if(movementTimer) {
           if (direction != 0) {
             RowMovementDirection = direction > 0 ? 1 : -1;
-            // Close stops the timer before Start, so the 3 second wait counts from the latest
+            // Stop stops the timer before Start, so the 3 second wait counts from the latest
             // tick.
-            RowMovementTimer.Close();
+            RowMovementTimer.Stop();
             RowMovementTimer.Start();
           }
         }
