@@ -243,9 +243,9 @@ namespace WPF.Price.YellowStrip
             _container = (Label)Parent;
             _container.SizeChanged += Container_SizeChanged;
 
-            // On load only the text is set, with no highlight. Size or property changes add the
-            // highlight later.
+            // On load the text is set and the broker name is highlighted.
             Text = GetTrimmedString();
+            HighlightMarketMakerBroker();
         }
 
         void Container_SizeChanged(object sender, SizeChangedEventArgs e)
