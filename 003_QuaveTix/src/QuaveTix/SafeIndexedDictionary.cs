@@ -32,6 +32,7 @@ namespace QuaveTix
 			{
 
                 if (!m_inputDictionary.ContainsKey(key)) m_inputList.Add(new KeyValuePair<S, T>(key, qValue));
+                else m_inputList[m_inputList.FindIndex(p => EqualityComparer<S>.Default.Equals(p.Key, key))] = new KeyValuePair<S, T>(key, qValue);
 
 				m_inputDictionary[key] = qValue;
 
@@ -119,6 +120,7 @@ namespace QuaveTix
                 m_inputDictionary.Values.CopyTo(result, 0);
                 m_inputDictionary.Clear();
                 m_inputList.Clear();
+                _hasItems.Reset();
             }
 
             return result;
