@@ -140,6 +140,7 @@ namespace QuaveTix
 				result = new T[m_inputQueue.Count];
 				m_inputQueue.CopyTo(result, 0);
 				m_inputQueue.Clear();
+				_hasItems.Reset();
 
 			}
 
