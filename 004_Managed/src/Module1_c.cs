@@ -1874,7 +1874,7 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void DestroyComponentBridge(ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridge* pBridge)
     {
-        if (PeekComponent((hw*)*(int*)pBridge) != null)
+        if (*(int*)pBridge != 0 && PeekComponent((hw*)*(int*)pBridge) != null)
         {
             GetComponent((hw*)*(int*)pBridge).SetWPFComponentBridge(null);
         }
@@ -2658,7 +2658,7 @@ internal unsafe partial class Module1
                         {
                             // On out-of-memory this retries once with a small fixed increase
                             // before giving up.
-                            IntPtr g = Marshal.ReAllocHGlobal((IntPtr)(void*)k, (IntPtr)(int)(*__pexit_list_size * 4 + 8));
+                            IntPtr g = Marshal.ReAllocHGlobal((IntPtr)(void*)k, (IntPtr)(int)((*__pexit_list_size + 4) * 4));
                             b = (delegate*<void>*)((nint)g.ToPointer() - (nint)k + (nint)b);
                             k = (delegate*<void>*)g.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;
