@@ -150,6 +150,12 @@ namespace Enterprise.Tests {
             request.Execute();
             Assert.AreNotEqual(firstKey, manager.ZalnoroSessionKey);
             Assert.AreEqual("CBA", request.Output.DataRows.Get("SecurityCode"));
+
+            // A restarted request whose resent answer is an error reports it at once, not as a timeout.
+            DfsZalnoro.Application.LogIn();
+            Request unknown = Quote(manager, RequestDataType.HistoricalOnly, "NOSUCH.ASX");
+            unknown.Input.Header.Set("TimeOut", 5);
+            StringAssert.Contains(Assert.ThrowsException<COMException>(() => unknown.Execute()).Message, "NOSUCH.ASX");
         }
     }
 }

@@ -167,7 +167,7 @@ namespace ZalteRen
         m_restartAttempted = true;
         m_requestManager.AttemptSessionRestart(m_zalnoroSessionRequest, m_strService, m_strServer, m_strMethod, m_clientRequestDataType, bFullRestart);
         SetSessionKey();
-        m_requestState = RequestState.NoRequestPending;
+        m_requestState = RequestState.RequestPending;
         
         // execute request
         m_clientSidePagingError = null;
@@ -179,7 +179,7 @@ namespace ZalteRen
         PopulateErrorComponent(ErrorId.RestartRequestFailed, m_strMethod, new string[] {ex.Message});
 
         if (!IsWaitForResponse()) DataErrorEvent();
-        else throw;
+        else m_waitForResponseEvent.Set();
       }
       finally
       {
@@ -313,14 +313,14 @@ namespace ZalteRen
         {
           // A paging error held back from an earlier response is now passed to the client, because
           // the cached pages have run out.
-          if (m_clientSidePagingError != null)
+          if ((m_clientSidePagingError != null) && (m_pagingQueue.Count == 0))
           {
             this.Output.Error.ClearFieldsData();
             this.Output.Error.AddResponseData(m_clientSidePagingError);
           }
         }
 
-        if (m_clientSidePagingError != null)
+        if ((m_clientSidePagingError != null) && (m_pagingQueue.Count == 0))
         {
           m_requestState = RequestState.DataError;
           Int32 number = (Int32)this.Output.Error.Get(MetaDataErrorColumn.Number.ToString(), 0);
