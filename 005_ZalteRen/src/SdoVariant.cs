@@ -607,7 +607,12 @@ namespace ZalteRen
                         // The dictioanry has to be converted into an SDO and then inserted into the field
                         SdoVariant sdovar = ConvertFromZalnoroDictionary(oValue, populateErrorComponentDelegate);
 
-                        AddSdoVariantDataIntoField(field, sdovar);
+                        if (Util.IsVariantEmpty(sdovar))
+                            field.SetDataEmpty(nIndex);
+                        else if (Util.IsVariantNull(sdovar))
+                            field.SetDataNull(nIndex);
+                        else
+                            field.SetData(sdovar, nIndex);
                     }
                     else
                     {
