@@ -45,6 +45,7 @@ namespace TelnoTo
 				ServiceEvent ret = new ServiceEvent(ServiceEventType.ServiceConnect);
 				ret.Method = method;
 				ret.RequestTopic = requestTopic;
+				ret.TopicId = requestTopic.TopicId;
 				return ret;
 			}
 
@@ -356,7 +357,11 @@ namespace TelnoTo
 				methodParameters = new Dictionary<string, string>();
 				for (int i = 3; i < strings.Length; i += 2)
 				{
-					// Add throws on a repeated parameter name.
+					// A repeated parameter name is rejected.
+					if (methodParameters.ContainsKey(strings.GetValue(i).ToString()))
+					{
+						return false;
+					}
 					methodParameters.Add(strings.GetValue(i).ToString(), strings.GetValue(i + 1).ToString());
 				}
 
