@@ -288,7 +288,7 @@ namespace TelnoTo
                     for (int i = 0; i < fields.Length; i++)
                     {
                         string field = (string)fields.GetValue(i);
-                        if (field.IndexOf(group) >= 0 && field.IndexOf(errorNumberField) >= 0)
+                        if (field.IndexOf(errorNumberField) == 0)
                         {
                             columIndex = i;
                             break;
