@@ -116,9 +116,10 @@ namespace WPF.Controls
             }
 
             // Subscribes to the view model's SelectItem event on every Loaded; Loaded can fire
-            // more than once, and each time adds another handler.
+            // more than once, so the handler is removed first and attached once.
             if (this.DataContext is ISelectSearchableCombo dataContext)
             {
+                dataContext.SelectItem -= SelectItemHandler;
                 dataContext.SelectItem += SelectItemHandler;
             }
 

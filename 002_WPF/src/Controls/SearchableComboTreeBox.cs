@@ -37,6 +37,7 @@ namespace WPF.Controls
         {
             if (this.DataContext is ISelectSearchableCombo dataContext)
             {
+                dataContext.SelectItem -= SelectItemHandler;
                 dataContext.SelectItem += SelectItemHandler;
             }
         }

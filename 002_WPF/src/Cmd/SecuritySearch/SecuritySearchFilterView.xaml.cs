@@ -19,11 +19,12 @@ namespace WPF.Cmd.SecuritySearch
 
         void SecuritySearchFilterView_Loaded(object sender, RoutedEventArgs e)
         {
-            // The handler is attached on every Loaded event, so a reload adds another
-            // subscription.
+            // The handler is attached on every Loaded event, so it is removed first and a reload
+            // keeps one subscription.
             if (this.DataContext is SecuritySearchFilterViewModel)
             {
-                (this.DataContext as SecuritySearchFilterViewModel).ResetAll += () => { this.Reset(); };
+                (this.DataContext as SecuritySearchFilterViewModel).ResetAll -= Reset;
+                (this.DataContext as SecuritySearchFilterViewModel).ResetAll += Reset;
             }
         }
 

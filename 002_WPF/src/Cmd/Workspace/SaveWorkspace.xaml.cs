@@ -54,26 +54,29 @@ namespace WPF.Cmd.Workspace
             SaveWorkspaceViewModel viewModel = this.DataContext as SaveWorkspaceViewModel;
             if (viewModel != null)
             {
-                viewModel.PropertyChanged += (s, e) =>
+                viewModel.PropertyChanged -= ViewModel_PropertyChanged;
+                viewModel.PropertyChanged += ViewModel_PropertyChanged;
+            }
+        }
+
+        private void ViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            SaveWorkspaceViewModel viewModel = sender as SaveWorkspaceViewModel;
+            if (e.PropertyName == "Workspaces")
+            {
+                // Deferred to Render priority so the list has been refreshed before
+                // enablement is recomputed.
+                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
                 {
-                    if (e.PropertyName == "Workspaces")
+                    viewModel.UpdateIsEnabled();
+                    if (Expander.IsExpanded)
                     {
-                        // Deferred to Render priority so the list has been refreshed before
-                        // enablement is recomputed.
-                        this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Render, (Action)(() =>
-                        {
-                            viewModel.UpdateIsEnabled();
-                            if (Expander.IsExpanded)
-                            {
-                                // Only ever collapses: if the list became empty while open,
-                                // IsEnabled is false and the expander closes; it is never opened
-                                // from here.
-                                Expander.IsExpanded = viewModel.IsEnabled;
-                            }
-                        }));
+                        // Only ever collapses: if the list became empty while open,
+                        // IsEnabled is false and the expander closes; it is never opened
+                        // from here.
+                        Expander.IsExpanded = viewModel.IsEnabled;
                     }
-                    
-                };
+                }));
             }
         }
 

@@ -241,6 +241,7 @@ namespace WPF.Price.YellowStrip
 
             // A Parent that is not a Label throws InvalidCastException here.
             _container = (Label)Parent;
+            _container.SizeChanged -= Container_SizeChanged;
             _container.SizeChanged += Container_SizeChanged;
 
             // On load the text is set and the broker name is highlighted.

@@ -50,8 +50,11 @@ namespace WPF.Cmd.SecuritySearch.SecondaryFilter
                 // An exact type check, so subclasses of FilterGroupBox are not wired.
                 if (obj.GetType() == typeof(FilterGroupBox))
                 {
+                    ((FilterGroupBox)obj).SizeChanged -= new SizeChangedEventHandler(SecondaryFilterView_SizeChanged);
                     ((FilterGroupBox)obj).SizeChanged += new SizeChangedEventHandler(SecondaryFilterView_SizeChanged);
+                    ((FilterGroupBox)obj).IsVisibleChanged -= new DependencyPropertyChangedEventHandler(SecondaryFilterView_IsVisibleChanged);
                     ((FilterGroupBox)obj).IsVisibleChanged += new DependencyPropertyChangedEventHandler(SecondaryFilterView_IsVisibleChanged);
+                    ((FilterGroupBox)obj).FilterActiveEvent -= new FilterGroupBox.FilterActiveEventHandler(SecondaryFilterView_FilterActiveEvent);
                     ((FilterGroupBox)obj).FilterActiveEvent += new FilterGroupBox.FilterActiveEventHandler(SecondaryFilterView_FilterActiveEvent);
                 }
             }
@@ -59,6 +62,7 @@ namespace WPF.Cmd.SecuritySearch.SecondaryFilter
             //Wiring of the event handling for filter reverting to disfault values event e.g. From/To Filter Display Dates to default
             if (DataContext is SecondaryFilterViewModel)
             {
+                (this.DataContext as SecondaryFilterViewModel).ResetDisplayDateEvent -= new SecondaryFilterViewModel.OnResetDisplayHandler(ResetDisplayDates);
                 (this.DataContext as SecondaryFilterViewModel).ResetDisplayDateEvent += new SecondaryFilterViewModel.OnResetDisplayHandler(ResetDisplayDates);
             }
         }
