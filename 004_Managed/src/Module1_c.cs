@@ -1878,11 +1878,11 @@ internal unsafe partial class Module1
         {
             GetComponent((hw*)*(int*)pBridge).SetWPFComponentBridge(null);
         }
-        ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridgeImpl* r_P = (ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridgeImpl*)*(int*)pBridge;
-        if (r_P != null)
+        ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridgeImpl* impl = (ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridgeImpl*)*(int*)pBridge;
+        if (impl != null)
         {
-            FreeComponentHandle((hw*)r_P);
-            delete((void*)r_P, 8u);
+            FreeComponentHandle((hw*)impl);
+            delete((void*)impl, 8u);
         }
     }
 
@@ -2600,15 +2600,15 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static int _atexit_helper(delegate*<void> func, uint* __pexit_list_size, delegate*<void>** __ponexitend_e, delegate*<void>** __ponexitbegin_e)
     {
-        delegate*<void>* b;
-        delegate*<void>* k;
-        uint l;
-        uint q;
-        int s;
-        uint v;
-        uint y;
-        int z;
-        delegate*<void> @do = null;
+        delegate*<void>* end;
+        delegate*<void>* begin;
+        uint size;
+        uint sizeBytes;
+        int result;
+        uint growEntries;
+        uint growBytes;
+        int usedBytes;
+        delegate*<void> added = null;
         if (func == null)
         {
             return -1;
@@ -2619,56 +2619,56 @@ internal unsafe partial class Module1
             {
                 try
                 {
-                    k = (delegate*<void>*)DecodePointer((void*)*__ponexitbegin_e);
-                    b = (delegate*<void>*)DecodePointer((void*)*__ponexitend_e);
-                    z = (int)((nint)b - (nint)k);
+                    begin = (delegate*<void>*)DecodePointer((void*)*__ponexitbegin_e);
+                    end = (delegate*<void>*)DecodePointer((void*)*__ponexitend_e);
+                    usedBytes = (int)((nint)end - (nint)begin);
                     // Grows when the list is full. Growth doubles the byte size, capped at 2048
                     // extra bytes. Example: 32 entries (128 bytes) reallocates to 256 bytes and
                     // the size becomes 64.
-                    if (*__pexit_list_size - 1 < (uint)z / 4)
+                    if (*__pexit_list_size - 1 < (uint)usedBytes / 4)
                     {
                         try
                         {
-                            q = *__pexit_list_size * 4;
-                            if (q < 1024 * 2)
+                            sizeBytes = *__pexit_list_size * 4;
+                            if (sizeBytes < 1024 * 2)
                             {
-                                y = q;
+                                growBytes = sizeBytes;
                             }
                             else
                             {
-                                y = 1024 * 2;
+                                growBytes = 1024 * 2;
                             }
-                            IntPtr a = Marshal.ReAllocHGlobal((IntPtr)(void*)k, (IntPtr)(int)(q + y));
+                            IntPtr grown = Marshal.ReAllocHGlobal((IntPtr)(void*)begin, (IntPtr)(int)(sizeBytes + growBytes));
                             // The end pointer is rebased by its byte offset, because the
                             // reallocation may move the block.
-                            b = (delegate*<void>*)((nint)a.ToPointer() + z);
-                            k = (delegate*<void>*)a.ToPointer();
-                            l = *__pexit_list_size;
-                            if (512 < l)
+                            end = (delegate*<void>*)((nint)grown.ToPointer() + usedBytes);
+                            begin = (delegate*<void>*)grown.ToPointer();
+                            size = *__pexit_list_size;
+                            if (512 < size)
                             {
-                                v = 512;
+                                growEntries = 512;
                             }
                             else
                             {
-                                v = l;
+                                growEntries = size;
                             }
-                            *__pexit_list_size = l + v;
+                            *__pexit_list_size = size + growEntries;
                         }
                         catch (System.OutOfMemoryException)
                         {
                             // On out-of-memory this retries once with a small fixed increase
                             // before giving up.
-                            IntPtr g = Marshal.ReAllocHGlobal((IntPtr)(void*)k, (IntPtr)(int)((*__pexit_list_size + 4) * 4));
-                            b = (delegate*<void>*)((nint)g.ToPointer() - (nint)k + (nint)b);
-                            k = (delegate*<void>*)g.ToPointer();
+                            IntPtr grown = Marshal.ReAllocHGlobal((IntPtr)(void*)begin, (IntPtr)(int)((*__pexit_list_size + 4) * 4));
+                            end = (delegate*<void>*)((nint)grown.ToPointer() - (nint)begin + (nint)end);
+                            begin = (delegate*<void>*)grown.ToPointer();
                             *__pexit_list_size = *__pexit_list_size + 4;
                         }
                     }
-                    *b = func;
-                    b = (delegate*<void>*)((nint)b + 4);
-                    @do = func;
-                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer((void*)k);
-                    *__ponexitend_e = (delegate*<void>*)EncodePointer((void*)b);
+                    *end = func;
+                    end = (delegate*<void>*)((nint)end + 4);
+                    added = func;
+                    *__ponexitbegin_e = (delegate*<void>*)EncodePointer((void*)begin);
+                    *__ponexitend_e = (delegate*<void>*)EncodePointer((void*)end);
                 }
                 catch (System.OutOfMemoryException)
                 {
@@ -2679,15 +2679,15 @@ internal unsafe partial class Module1
                 TryExitLock();
             }
         }
-        if (@do == null)
+        if (added == null)
         {
-            s = -1;
+            result = -1;
         }
         else
         {
-            s = 0;
+            result = 0;
         }
-        return s;
+        return result;
     }
 
     /// <summary>
