@@ -1874,21 +1874,21 @@ internal unsafe partial class Module1
     /// </summary>
     internal static void DestroyComponentBridge(ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridge* pBridge)
     {
-        if (*(int*)pBridge != 0 && PeekComponent((hw*)*(int*)pBridge) != null)
+        if (*(int*)pBridge != 0 && PeekComponent((ComponentHandle*)*(int*)pBridge) != null)
         {
-            GetComponent((hw*)*(int*)pBridge).SetWPFComponentBridge(null);
+            GetComponent((ComponentHandle*)*(int*)pBridge).SetWPFComponentBridge(null);
         }
         ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridgeImpl* impl = (ZALNORO.Client.Core.Cmd.Managed.WPFComponentBridgeImpl*)*(int*)pBridge;
         if (impl != null)
         {
-            FreeComponentHandle((hw*)impl);
+            FreeComponentHandle((ComponentHandle*)impl);
             delete((void*)impl, 8u);
         }
     }
 
     // Reference the C# object and cast it to the explicit WPF Component.
     [SecuritySafeCritical]
-    internal static ZALNORO.Client.Core.Cmd.Managed.WPFComponent GetComponent(hw* pHandle)
+    internal static ZALNORO.Client.Core.Cmd.Managed.WPFComponent GetComponent(ComponentHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -1897,7 +1897,7 @@ internal unsafe partial class Module1
 
     // Reference the C# object and cast it to the explicit WPF Component.
     [SecuritySafeCritical]
-    internal static ZALNORO.Client.Core.Cmd.Managed.WPFComponent PeekComponent(hw* pHandle)
+    internal static ZALNORO.Client.Core.Cmd.Managed.WPFComponent PeekComponent(ComponentHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -1907,7 +1907,7 @@ internal unsafe partial class Module1
     // Sets the C# object from the C++ interface.
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static hw* SetComponent(hw* pHandle, ZALNORO.Client.Core.Cmd.Managed.WPFComponent t)
+    internal static ComponentHandle* SetComponent(ComponentHandle* pHandle, ZALNORO.Client.Core.Cmd.Managed.WPFComponent t)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -1918,7 +1918,7 @@ internal unsafe partial class Module1
     // Free the GCHandle. Should always be called to prevent memory leaks.
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeComponentHandle(hw* pHandle)
+    internal static void FreeComponentHandle(ComponentHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -1929,7 +1929,7 @@ internal unsafe partial class Module1
     // Sets the GCHandle to be initialized with a null Object.
     [SecuritySafeCritical]
     [DebuggerStepThrough]
-    internal static hw* AllocComponentHandle(hw* pHandle)
+    internal static ComponentHandle* AllocComponentHandle(ComponentHandle* pHandle)
     {
         IntPtr l = (IntPtr)GCHandle.Alloc(null);
         *(int*)pHandle = (int)l.ToPointer();
@@ -1938,10 +1938,10 @@ internal unsafe partial class Module1
 
     internal static HWND__* GetContainerWindow(ZALNORO.Client.Core.Cmd.Managed.WPFContainer* pContainer)
     {
-        if (PeekHwndSource((ij*)*(int*)pContainer) is not null)
+        if (PeekHwndSource((HwndSourceHandle*)*(int*)pContainer) is not null)
         {
             // Get the handle to the window represented by the hwndsource object
-            IntPtr l = GetHwndSource((ij*)*(int*)pContainer).Handle;
+            IntPtr l = GetHwndSource((HwndSourceHandle*)*(int*)pContainer).Handle;
             return (HWND__*)l.ToPointer();
         }
 
@@ -1950,7 +1950,7 @@ internal unsafe partial class Module1
 
     internal static object GetContainerContent(ZALNORO.Client.Core.Cmd.Managed.WPFContainer* pContainer)
     {
-        return GetContent((ii*)(*(int*)pContainer + 4));
+        return GetContent((ContentHandle*)(*(int*)pContainer + 4));
     }
 
     /// <summary>
@@ -1961,7 +1961,7 @@ internal unsafe partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal static bool TabIntoContainer(ZALNORO.Client.Core.Cmd.Managed.WPFContainer* pContainer, [MarshalAs(UnmanagedType.U1)] bool forward)
     {
-        IKeyboardInputSink l = PeekHwndSource((ij*)*(int*)pContainer);
+        IKeyboardInputSink l = PeekHwndSource((HwndSourceHandle*)*(int*)pContainer);
 
         if (l is not null && l.HasFocusWithin() is false)
         {
@@ -1996,7 +1996,7 @@ internal unsafe partial class Module1
         int r_i;
 
         // Determine the position relative to the passed in element and fill a CPoint that we return.
-        object l = GetContent((ii*)(*(int*)pContainer + 4));
+        object l = GetContent((ContentHandle*)(*(int*)pContainer + 4));
         Point g = e.GetPosition((IInputElement)(l as ContentControl));
         r_i = (int)g.Y;
         *(int*)f = (int)g.X;
@@ -2014,7 +2014,7 @@ internal unsafe partial class Module1
         if (pColorScheme != null && pContainer != null)
         {
             ResourceDictionary l = avo(pColorScheme);
-            FrameworkElement ff; ff = (FrameworkElement)GetContent((ii*)(*(int*)pContainer + 4));
+            FrameworkElement ff; ff = (FrameworkElement)GetContent((ContentHandle*)(*(int*)pContainer + 4));
             if (ff is not null && l is not null)
             {
                 ff.Resources.BeginInit();
@@ -2032,7 +2032,7 @@ internal unsafe partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static object GetContent(ii* pHandle)
+    internal static object GetContent(ContentHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2042,7 +2042,7 @@ internal unsafe partial class Module1
     // Sets the C# object from the C++ interface.
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static ii* SetContent(ii* pHandle, object t)
+    internal static ContentHandle* SetContent(ContentHandle* pHandle, object t)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2053,7 +2053,7 @@ internal unsafe partial class Module1
     // Free the GCHandle. Should always be called to prevent memory leaks.
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static void FreeContentHandle(ii* pHandle)
+    internal static void FreeContentHandle(ContentHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2064,7 +2064,7 @@ internal unsafe partial class Module1
     // Sets the GCHandle to be initialized with a null Object.
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static ii* AllocContentHandle(ii* pHandle)
+    internal static ContentHandle* AllocContentHandle(ContentHandle* pHandle)
     {
         IntPtr l = (IntPtr)GCHandle.Alloc(null);
         *(int*)pHandle = (int)l.ToPointer();
@@ -2072,7 +2072,7 @@ internal unsafe partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static HwndSource GetHwndSource(ij* pHandle)
+    internal static HwndSource GetHwndSource(HwndSourceHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2080,7 +2080,7 @@ internal unsafe partial class Module1
     }
 
     [SecuritySafeCritical]
-    internal static HwndSource PeekHwndSource(ij* pHandle)
+    internal static HwndSource PeekHwndSource(HwndSourceHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2090,7 +2090,7 @@ internal unsafe partial class Module1
     // Sets the C# object from the C++ interface.
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static ij* SetHwndSource(ij* pHandle, HwndSource t)
+    internal static HwndSourceHandle* SetHwndSource(HwndSourceHandle* pHandle, HwndSource t)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2101,7 +2101,7 @@ internal unsafe partial class Module1
     // Free the GCHandle. Should always be called to prevent memory leaks.
     [SecurityCritical]
     [DebuggerStepThrough]
-    internal static void FreeHwndSourceHandle(ij* pHandle)
+    internal static void FreeHwndSourceHandle(HwndSourceHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2112,7 +2112,7 @@ internal unsafe partial class Module1
     // Sets the GCHandle to be initialized with a null Object.
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static ij* AllocHwndSourceHandle(ij* pHandle)
+    internal static HwndSourceHandle* AllocHwndSourceHandle(HwndSourceHandle* pHandle)
     {
         IntPtr l = (IntPtr)GCHandle.Alloc(null);
         *(int*)pHandle = (int)l.ToPointer();
@@ -2279,7 +2279,7 @@ internal unsafe partial class Module1
     [SecuritySafeCritical]
     internal static void InitializeDefaultAppDomain(b.LanguageSupport* pSupport)
     {
-        SetErrorMessage((iw*)pSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
+        SetErrorMessage((ErrorMessageHandle*)pSupport, "The C++ module failed to load while attempting to initialize the default appdomain.\n");
         bqp();
     }
 
@@ -2287,7 +2287,7 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static void InitializeUninitializer(b.LanguageSupport* pSupport)
     {
-        SetErrorMessage((iw*)pSupport, "The C++ module failed to load during registration for the unload events.\n");
+        SetErrorMessage((ErrorMessageHandle*)pSupport, "The C++ module failed to load during registration for the unload events.\n");
         RegisterModuleUninitializer(DomainUnload);
     }
 
@@ -2369,14 +2369,14 @@ internal unsafe partial class Module1
     [SecurityCritical]
     internal static b.LanguageSupport* ConstructLanguageSupport(b.LanguageSupport* pSupport)
     {
-        AllocErrorMessage((iw*)pSupport);
+        AllocErrorMessage((ErrorMessageHandle*)pSupport);
         return pSupport;
     }
 
     [SecurityCritical]
     internal static void DestroyLanguageSupport(b.LanguageSupport* pSupport)
     {
-        FreeErrorMessage((iw*)pSupport);
+        FreeErrorMessage((ErrorMessageHandle*)pSupport);
     }
 
     /// <summary>
@@ -2392,7 +2392,7 @@ internal unsafe partial class Module1
         RuntimeHelpers.PrepareConstrainedRegions();
         try
         {
-            SetErrorMessage((iw*)pSupport, "The C++ module failed to load.\n");
+            SetErrorMessage((ErrorMessageHandle*)pSupport, "The C++ module failed to load.\n");
             RuntimeHelpers.PrepareConstrainedRegions();
             // The increment sits in an empty-try finally, so a thread abort cannot separate the
             // increment from setting l. Cleanup then decrements only if the increment really
@@ -2413,7 +2413,7 @@ internal unsafe partial class Module1
             {
                 CleanupAfterLoadFailure(pSupport, ex);
             }
-            ThrowModuleLoadException(GetErrorMessage((iw*)pSupport), ex);
+            ThrowModuleLoadException(GetErrorMessage((ErrorMessageHandle*)pSupport), ex);
         }
         catch
         {
@@ -2421,12 +2421,12 @@ internal unsafe partial class Module1
             {
                 CleanupAfterLoadFailure(pSupport, null);
             }
-            ThrowModuleLoadException(GetErrorMessage((iw*)pSupport), null);
+            ThrowModuleLoadException(GetErrorMessage((ErrorMessageHandle*)pSupport), null);
         }
     }
 
     [SecuritySafeCritical]
-    internal static string GetErrorMessage(iw* pHandle)
+    internal static string GetErrorMessage(ErrorMessageHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2435,7 +2435,7 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static iw* SetErrorMessage(iw* pHandle, string t)
+    internal static ErrorMessageHandle* SetErrorMessage(ErrorMessageHandle* pHandle, string t)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2445,7 +2445,7 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecurityCritical]
-    internal static void FreeErrorMessage(iw* pHandle)
+    internal static void FreeErrorMessage(ErrorMessageHandle* pHandle)
     {
         IntPtr l = (IntPtr)(*(int*)pHandle);
         GCHandle g = (GCHandle)l;
@@ -2455,7 +2455,7 @@ internal unsafe partial class Module1
 
     [DebuggerStepThrough]
     [SecuritySafeCritical]
-    internal static iw* AllocErrorMessage(iw* pHandle)
+    internal static ErrorMessageHandle* AllocErrorMessage(ErrorMessageHandle* pHandle)
     {
         IntPtr l = (IntPtr)GCHandle.Alloc(null);
         *(int*)pHandle = (int)l.ToPointer();

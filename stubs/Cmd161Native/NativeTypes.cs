@@ -169,10 +169,10 @@ public struct CObject { }
 public struct CMemFile { }
 public struct CFile { }
 public struct CBrush { }
-public struct ij { }
-public struct hw { }
-public struct iw { }
-public struct ii { }
+public struct HwndSourceHandle { }
+public struct ComponentHandle { }
+public struct ErrorMessageHandle { }
+public struct ContentHandle { }
 
 public struct _GUID { }
 public struct _EXCEPTION_POINTERS { }
