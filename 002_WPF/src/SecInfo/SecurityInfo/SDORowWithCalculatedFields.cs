@@ -28,7 +28,7 @@ namespace WPF.SecInfo.SecurityInfo
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void NotifyPropertyChanged(string info)
+        private void NotifyPropertyChanged(string info, PropertyChangedEventArgs args = null)
         {
             if (PropertyChanged != null)
             {
@@ -36,7 +36,7 @@ namespace WPF.SecInfo.SecurityInfo
                 // not stop the remaining notifications.
                 try
                 {
-                    PropertyChanged(this, new PropertyChangedEventArgs(info));
+                    PropertyChanged(this, args ?? new PropertyChangedEventArgs(info));
                 }
                 catch (InvalidOperationException)
                 {
@@ -83,8 +83,9 @@ namespace WPF.SecInfo.SecurityInfo
                 {
                     NotifyPropertyChanged(String.Format("[{0}]", (int)((SdoField)f)));
                 }
-            // "Item[]" refreshes every indexer binding on this object.
-            NotifyPropertyChanged("Item[]");
+            // "Item[]" refreshes every indexer binding on this object; the row's own
+            // SDOFieldChangedEventArgs carries it, so listeners such as SDODataStore see the field.
+            NotifyPropertyChanged("Item[]", ev);
             
         }
 
