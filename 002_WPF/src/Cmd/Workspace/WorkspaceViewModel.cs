@@ -569,12 +569,9 @@ namespace WPF.Cmd.Workspace
             {
                 mSelectedWorkspace = value;
                 RaisePropertyChanged(nameof(SelectedWorkspace));
-                // Can-execute is only refreshed on a non-null selection, so clearing it leaves
-                // commands enabled until the next refresh.
-                if (mSelectedWorkspace != null)
-                {
-                    RaiseActionCanExecuteChanged();
-                }
+                // Can-execute is refreshed on every change, so clearing the selection disables
+                // the commands.
+                RaiseActionCanExecuteChanged();
             }
         }
 
