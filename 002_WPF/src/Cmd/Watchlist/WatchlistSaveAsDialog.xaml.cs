@@ -72,11 +72,9 @@ namespace WPF.Cmd.Watchlist
             if (sfd.ShowDialog() == true)
             {
                 wlPath = sfd.FileName;
+                wlCode = System.IO.Path.GetFileNameWithoutExtension(wlPath);
+                textBoxCode.Text = wlCode;
             }
-            // This runs even if the file dialog is cancelled; with no earlier path, the code
-            // becomes empty.
-            wlCode = System.IO.Path.GetFileNameWithoutExtension(wlPath);
-            textBoxCode.Text = wlCode;
         }
 
         private void Code_PreviewTextInput(object sender, TextCompositionEventArgs e)
