@@ -8,8 +8,8 @@ namespace WPF.Price.Depth
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // Non-boolean input leaves the target unchanged. A null value would throw here.
-            if (value.GetType() != typeof(Boolean))
+            // Non-boolean input, null included, leaves the target unchanged.
+            if (!(value is Boolean))
             {
                 return Binding.DoNothing;
             }

@@ -7,9 +7,8 @@ namespace WPF.Price.YellowStrip
     {
         public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // This throws if value is null. Any value that is not a bool leaves the target
-            // unchanged.
-            if (value.GetType() != typeof(Boolean))
+            // Any value that is not a bool, null included, leaves the target unchanged.
+            if (!(value is Boolean))
             {
                 return Binding.DoNothing;
             }
